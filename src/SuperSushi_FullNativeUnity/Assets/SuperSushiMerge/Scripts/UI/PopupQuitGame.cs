@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace TankMerger
+{
+    public class PopupQuitGame : Popup
+    {
+        public void OnClickQuit()
+        {
+            Application.Quit();
+        }
+    }
+}
