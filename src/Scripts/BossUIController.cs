@@ -1,5 +1,4 @@
 using TankMerger.Enemies;
-using TankMerger.UI.PointToIcon;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -4,8 +4,6 @@ using UnityEngine;
 using HUF.Utils.Configs.API;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Hydra;
-using HUF.FirebaseManagers;
 
 namespace TankMerger
 {

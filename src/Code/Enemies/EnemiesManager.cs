@@ -152,7 +152,7 @@ namespace TankMerger.Enemies
 
         private static bool ShotDealsDamage(IncomeManager.ShotType shotType)
         {
-            return shotType == IncomeManager.ShotType.Normal || shotType == IncomeManager.ShotType.ManualWithDamage;
+            return shotType == IncomeManager.ShotType.Automatic || shotType == IncomeManager.ShotType.ManualWithDamage;
         }
 
         private void DealDamageToEnemy(MergeItem item)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using HUF.Utils;
 using HUF.Utils.Classes;
 using HUF.Utils.Configs.API;
 

@@ -1,4 +1,3 @@
-using HUF.Utils;
 using HUF.Utils.Classes;
 using System;
 using System.Collections.Generic;
@@ -59,7 +58,7 @@ namespace TankMerger
 		private HInt bossHPMax;
 
 		private BossController currentBossObject = null;
-		private BossConfig.BossDesc currentBoss = null;
+		private BossConfig.BossDesc currentBoss;
 
 		private float insultTimer;
 

@@ -338,7 +338,7 @@ namespace TankMerger
             HAnalytics.LogEvent(firebaseData, "firebase");
         }
 
-        public static void LogEventMysteryBox(MysteryBoxEvent eventType, int tier, long hcCost)
+        public static void LogEventMysteryBox(MysteryBoxEvent eventType, int tier, long hcCost = 0L)
         {
             bool provideStatuses = true;
             string eventName = "";
@@ -616,7 +616,7 @@ namespace TankMerger
             return result;
         }
 
-        public static void LogEventWelcomeBack(WelcomeBackEvent eventType, HInt baseChipsValue, HInt chipsIncreaseValue, long hcCost)
+        public static void LogEventWelcomeBack(WelcomeBackEvent eventType, HInt baseChipsValue, HInt chipsIncreaseValue, long hcCost = 0L)
         {
             var eventName = "";
             float welcomeBackAdMultiplier = EconomyManager.GetInstance().GetWelcomeBackAdMultiplier();
@@ -867,7 +867,7 @@ namespace TankMerger
             }
         }
 
-        public static void LogEventTrackBonus(TrackBonusEvent eventType, HInt baseChipsValue, HInt chipsIncreaseValue, long hcCost)
+        public static void LogEventTrackBonus(TrackBonusEvent eventType, HInt baseChipsValue, HInt chipsIncreaseValue, long hcCost = 0L)
         {
             bool provideStatus = true;
             string eventName = "";
@@ -1049,11 +1049,11 @@ namespace TankMerger
         public static void LogShopEvent(
             ShopEvent eventType,
             ShopEventPlace eventPlace,
-            int tier,
-            HInt baseChipsValue,
-            HInt chipsIncreaseValue,
-            HInt itemPrice,
-            long hcCost)
+            int tier = -1,
+            HInt baseChipsValue = default,
+            HInt chipsIncreaseValue = default,
+            HInt itemPrice = default,
+            long hcCost = 0L)
         {
             string eventName = "";
             string eventPlaceName = "";
@@ -1447,7 +1447,7 @@ namespace TankMerger
             LogHbiEvent(CreateHbiEvent("giftbox_ready", Giftbox));
         }
 
-        public static void LogMissionEvent(MissionEvent eventType, long subtaskId, long progress)
+        public static void LogMissionEvent(MissionEvent eventType, long subtaskId = 0L, long progress = 0L)
         {
             string title = "";
             string st1 = "";
@@ -2084,18 +2084,18 @@ namespace TankMerger
                     eventData.Parameter(paramName, ((HInt) paramValue).GetExponent());
                     break;
                 case "coins_per_sec_base":
-                    HInt perSecond = GameController.GetInstance().GetMoneyPerSecond(applyMultipliers: true);
+                    HInt perSecond = GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true);
                     eventData.Parameter(paramName, perSecond.GetBaseValue());
                     break;
                 case "coins_per_sec_exponent":
-                    HInt perSecond2 = GameController.GetInstance().GetMoneyPerSecond(applyMultipliers: true);
+                    HInt perSecond2 = GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true);
                     eventData.Parameter(paramName, perSecond2.GetExponent());
                     break;
                 case "max_coins_per_sec_base":
-                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(applyMultipliers: true).GetBaseValue());
+                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true).GetBaseValue());
                     break;
                 case "max_coins_per_sec_exponent":
-                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(applyMultipliers: true).GetExponent());
+                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true).GetExponent());
                     break;
                 case "hard_currency":
                     eventData.Parameter(paramName, (long) GameController.GetInstance().GetMoneyHard());
@@ -2290,7 +2290,7 @@ namespace TankMerger
             return HAnalyticsHBI.UserId;
         }
 
-        public static void LogBonusEvent(GiftboxEvent eventType, int tier, long hcCost)
+        public static void LogBonusEvent(GiftboxEvent eventType, int tier, long hcCost = 0L)
         {
             string eventName = "";
             bool provideStatus = true;
@@ -2343,7 +2343,7 @@ namespace TankMerger
             }
         }
 
-        public static void LogBonusEvent(ShopboxEvent eventType, int tier, long hcCost)
+        public static void LogBonusEvent(ShopboxEvent eventType, int tier, long hcCost = 0L)
         {
             string eventName = "";
             bool provideStatus = true;
@@ -2493,7 +2493,7 @@ namespace TankMerger
         {
             switch (reason)
             {
-                case BossManager.BossFightStartReason.Auto:
+                case BossManager.BossFightStartReason.Automatic:
                     return "automatic";
                 case BossManager.BossFightStartReason.Button:
                     return "manual";

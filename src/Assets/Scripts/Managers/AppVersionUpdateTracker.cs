@@ -36,14 +36,14 @@ namespace TankMerger
             }
             Debug.LogError("Update necessary! Current version: " + currentVersion + " Minimum version: " + config.minimumRequiredVersion);
             minimumVersionSatisfied = false;
-            PopupsManager.GetInstance().ShowPopupUpdateGame(showAsMandatory: true);
+            PopupsManager.GetInstance().ShowPopupUpdateGame(forceUpdate: true);
         }
 
         private void ValidateLatestAppVersion(AppVersionConfig config)
         {
             if (IsLatestVersion(config)) return;
             Debug.LogWarning("Update is available. Current version: " + currentVersion + " Latest version: " + config.latestVersion);
-            PopupsManager.GetInstance().ShowPopupUpdateGame(showAsMandatory: false);
+            PopupsManager.GetInstance().ShowPopupUpdateGame(forceUpdate: false);
         }
 
         public bool IsMinimumVersion() => minimumVersionSatisfied;

@@ -300,11 +300,11 @@ namespace TankMerger
             
             AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.FreeitemClicked,
                                           AnalyticsManager.ShopEventPlace.Freeitem,
-                                          freeSushiTire: -1);
+                                          tier: -1);
             
              AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.VideoStarted,
                                            AnalyticsManager.ShopEventPlace.Freeitem,
-                                           freeSushiTire: -1);
+                                           tier: -1);
             
             AdManager.GetInstance().ShowAd(OnAdFinished);
         }
@@ -313,7 +313,7 @@ namespace TankMerger
         {
             AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.VideoFinished,
                                           AnalyticsManager.ShopEventPlace.Freeitem,
-                                          freeSushiTire: -1);
+                                          tier: -1);
             
             if (success)
             {
@@ -329,7 +329,7 @@ namespace TankMerger
             {
                 AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.VideoEnabled,
                                               AnalyticsManager.ShopEventPlace.Freeitem,
-                                              freeSushiTire: -1);
+                                              tier: -1);
             }
             
             buttonAd.gameObject.SetActive(value);

@@ -176,7 +176,7 @@ namespace TankMerger
             AnalyticsManager.LogInAppPurchaseEvent(AnalyticsManager.InAppPurchaseEvent.Completed,
                                                     localType,
                                                     AnalyticsManager.InAppPlace.InAppList,
-                                                    countOfHc: hardCurrencyAmount);
+                                                    hcPurchase: hardCurrencyAmount);
             
             PopupsManager.GetInstance().ShowPopupPurchaseFeedback(true);
         }

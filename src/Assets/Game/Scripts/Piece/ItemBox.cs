@@ -32,7 +32,7 @@ namespace TankMerger {
         public void OnPointerClick(PointerEventData pointerEventData) {
             TutorialManager.Step step = TutorialManager.GetInstance().GetCurrentStep();
             if (!TutorialManager.GetInstance().IsTutorialCompleted()) {
-                if (step != TutorialManager.Step.None &&
+                if (step != TutorialManager.Step.TapBox1 &&
                     step != TutorialManager.Step.TapBox2 &&
                     step != TutorialManager.Step.Generate3rdBox &&
                     step != TutorialManager.Step.Generate4thBox &&

@@ -1,4 +1,3 @@
-using HUF.Hydra.Runtime.Interception.Model;
 using HUF.Utils.Configs.API;
 using System;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using RalsarixUtils;
 using UnityEngine;
 
 namespace TankMerger {

@@ -1,6 +1,4 @@
 using System;
-using CoreGamekit;
-using RalsarixUtils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -58,26 +58,26 @@ namespace TankMerger
         private void ClickNotificationToggle(bool value)
         {
             NotificationController.SetNotificationsEnabled(value);
-            AnalyticsManager.LogOptionsEvent(value ? AnalyticsManager.OptionsEvent.NotificationsEnabled
-                : AnalyticsManager.OptionsEvent.NotificationsDisabled,-1);
+            AnalyticsManager.LogOptionsEvent(value ? AnalyticsManager.OptionsEvent.NotificationsTurnedOn
+                : AnalyticsManager.OptionsEvent.NotificationsTurnedOff,-1);
         }
 
         private void ClickAdsConsentToggle(bool value)
         {
             Consents.SetPersonalizedAdsConsent(value);
-            LogEvent(value ? AnalyticsManager.OptionsEvent.PersonalizedAdsEnabled : AnalyticsManager.OptionsEvent.NonPersonalizedAdsEnabled);
+            LogEvent(value ? AnalyticsManager.OptionsEvent.PersonalizedAdsTurnedOn : AnalyticsManager.OptionsEvent.PersonalizedAdsTurnedOff);
         }
 
         private void ClickMusicToggle(bool value)
         {
             settings.SetMusicEnabled(value);
-            LogEvent(value ? AnalyticsManager.OptionsEvent.MusicEnsabled : AnalyticsManager.OptionsEvent.MusicDisabled);
+            LogEvent(value ? AnalyticsManager.OptionsEvent.MusicTurnedOn : AnalyticsManager.OptionsEvent.MusicTurnedOff);
         }
 
         private void ClickSoundToggle(bool value)
         {
             settings.SetSfxEnabled(value);
-            LogEvent(value ? AnalyticsManager.OptionsEvent.SfxEnsabled : AnalyticsManager.OptionsEvent.SfxDisabled);
+            LogEvent(value ? AnalyticsManager.OptionsEvent.SoundTurnedOn : AnalyticsManager.OptionsEvent.SoundTurnedOff);
         }
 
         public void ClickAboutButton()

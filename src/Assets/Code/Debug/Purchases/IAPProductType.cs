@@ -1,0 +1,9 @@
+namespace TankMerger.Purchases
+{
+    public enum IAPProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}

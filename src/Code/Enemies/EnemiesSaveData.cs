@@ -1,0 +1,11 @@
+using System;
+
+namespace TankMerger.Enemies
+{
+    [Serializable]
+    public class EnemiesSaveData
+    {
+        public int wavesBeaten;
+        public int enemiesDefeatedInWave;
+    }
+}

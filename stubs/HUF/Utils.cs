@@ -1,0 +1,150 @@
+// Stand-in for the HUF framework's utilities: HUF.Utils (HSingleton<T>, Mathf, Debug),
+// HUF.Utils.Extensions (string extensions) and HUF.Utils.Classes (list extensions; NextFrame: runs actions on
+// a later frame, as the HUF services deliver their callbacks).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+
+namespace HUF.Utils
+{
+    // A MonoBehaviour with one instance: the one in the scene, or one made on a new GameObject when asked for.
+    public abstract class HSingleton<T> : MonoBehaviour where T : HSingleton<T>
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = UnityEngine.Object.FindObjectOfType<T>();
+                }
+                if (instance == null)
+                {
+                    instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                }
+                return instance;
+            }
+        }
+    }
+
+    public static class Mathf
+    {
+        // Short text of a number: a value that has its own Repr() (the game's big numbers) gives that,
+        // other numbers their invariant text.
+        public static string Repr(object value)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+            MethodInfo repr = value.GetType().GetMethod("Repr", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+            if (repr != null && repr.ReturnType == typeof(string))
+            {
+                return (string)repr.Invoke(value, null);
+            }
+            return value is IFormattable formattable
+                ? formattable.ToString(null, CultureInfo.InvariantCulture)
+                : value.ToString();
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) { UnityEngine.Debug.Log(message); }
+
+        public static void LogWarning(object message) { UnityEngine.Debug.LogWarning(message); }
+
+        public static void LogError(object message) { UnityEngine.Debug.LogError(message); }
+    }
+}
+
+namespace HUF.Utils.Extensions
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+    }
+}
+
+namespace HUF.Utils.Classes
+{
+    public static class ListExtensions
+    {
+        // An element picked with the engine's random numbers (default for an empty list).
+        public static T GetRandomElement<T>(this IList<T> list)
+        {
+            if (list == null || list.Count == 0)
+            {
+                return default;
+            }
+            return list[UnityEngine.Random.Range(0, list.Count)];
+        }
+    }
+
+    // Runs actions on a later frame, from a hidden runner object (kept across scene loads).
+    public static class NextFrame
+    {
+        private static readonly List<Action> pending = new List<Action>();
+        private static Runner runner;
+
+        public static void Call(Action action)
+        {
+            if ((object)runner != null && runner == null)
+            {
+                // The runner was destroyed with the world it ran in (an engine reset): its queue goes with it.
+                pending.Clear();
+                runner = null;
+            }
+            pending.Add(action);
+            if (runner == null)
+            {
+                GameObject go = new GameObject("[HUF]");
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                runner = go.AddComponent<Runner>();
+            }
+        }
+
+        internal static void Clear()
+        {
+            pending.Clear();
+        }
+
+        private static void RunPending()
+        {
+            if (pending.Count == 0)
+            {
+                return;
+            }
+            // Actions queued while these run wait for the next frame.
+            List<Action> now = new List<Action>(pending);
+            pending.Clear();
+            foreach (Action action in now)
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    // As in Unity: a failing callback is logged and the others still run.
+                    UnityEngine.Debug.LogError(e.ToString());
+                }
+            }
+        }
+
+        private sealed class Runner : MonoBehaviour
+        {
+            private void Update()
+            {
+                RunPending();
+            }
+        }
+    }
+}
