@@ -89,8 +89,8 @@ namespace TankMerger.Startup
             {
                 TanksImagesConfig.ImageSet set = new TanksImagesConfig.ImageSet();
                 set.imageBodyFrames = new[] { Kit.Art("tank" + (i + 1)) };
-                set.imageCanon = Kit.Art("cannon" + (i + 1));
-                set.imageShadow = Kit.Art("shadow" + (i + 1));
+                set.imageCanon = Kit.Art("tank" + (i + 1) + "_cannon");
+                set.imageShadow = Kit.Art("tank" + (i + 1) + "_shadow");
                 images.imageSets[i] = set;
             }
             Kit.Set(managers.gameObject.AddComponent<EconomyManager>(), "imagesConfig", images);
@@ -198,6 +198,7 @@ namespace TankMerger.Startup
             slotScript.highlightedColor = new Color(0.6f, 1f, 0.6f);
             slotScript.itemContainer = Kit.Node("Items", slot.transform).transform;
             slotScript.markObject = Kit.Picture("Mark", slot.transform, Kit.Art("slot_mark")).gameObject;
+            slotScript.markObject.SetActive(false);
             slotScript.imageArrow = Kit.Picture("Arrow", slot.transform, Kit.Art("arrow")).gameObject;
             slotScript.partySprite = Kit.Art("slot_party");
 
@@ -218,15 +219,17 @@ namespace TankMerger.Startup
             tank.AddComponent<RectTransform>().sizeDelta = new Vector2(180, 180);
             tank.AddComponent<Animator>();
             MergeItem item = tank.AddComponent<MergeItem>();
-            Transform draggable = Kit.Node("Body", tank.transform, 0, 0, 180, 180).transform;
-            item.imageDraggable = draggable.gameObject.AddComponent<Image>();
-            item.imageShadow = Kit.Picture("Shadow", draggable);
-            item.imageBody = Kit.Picture("Tank", draggable);
+            GameObject complex = Kit.Node("Complex", tank.transform, 0, 0, 180, 180);
+            Kit.Set(item, "complexObject", complex);
+            item.imageShadow = Kit.Picture("Shadow", complex.transform);
+            item.imageBody = Kit.Picture("Body", complex.transform);
             item.imageBody.gameObject.AddComponent<CanvasAnim>();
-            item.imageTurret = Kit.Picture("Turret", draggable);
-            item.particlesFreeze = Kit.Add<ParticleSystem>("Freeze", draggable);
-            Kit.Set(item, "simpleIcon", Kit.Picture("Icon", draggable));
-            Kit.Set(item, "complexObject", Kit.Node("Complex", draggable));
+            item.imageTurret = Kit.Picture("Turret", complex.transform);
+            Image icon = Kit.Picture("Icon", tank.transform);
+            icon.enabled = false;
+            Kit.Set(item, "simpleIcon", icon);
+            item.imageDraggable = Kit.Picture("Dragged", tank.transform);
+            item.particlesFreeze = Kit.Add<ParticleSystem>("Freeze", tank.transform);
             return tank;
         }
 
@@ -310,6 +313,8 @@ namespace TankMerger.Startup
             TrashBin trash = Kit.Add<TrashBin>("TrashBin", root, -400, -800, 200, 200);
             trash.dropArea = trash.GetComponent<RectTransform>();
             trash.objectHighlight = Kit.Picture("TrashHighlight", trash.transform, Kit.Art("trash_open")).gameObject;
+            trash.objectHighlight.SetActive(false);
+            trash.gameObject.SetActive(false);
             hud.trashBin = trash;
         }
 
@@ -504,6 +509,40 @@ namespace TankMerger.Startup
             tutorial.mergeSameTiersTip = Tip("MergeSameTiersTip", root, "Merge tanks of the same level to get a better one!");
             tutorial.openShopTip = Tip("ShopTip", root, "Open the shop to buy tanks!");
             tutorial.missionsTip = Tip("MissionsTip", root, "Check your missions!");
+            PlayerLoop.ShowHeader.Add(() => Hint(tutorial.tutorialHand));
+        }
+
+        // The tutorial hand as a line of text: what it points at, or the drag it shows.
+        private static string Hint(TutorialHand hand)
+        {
+            if (hand == null || !hand.gameObject.activeInHierarchy)
+            {
+                return null;
+            }
+            foreach (Tween tween in (System.Collections.Generic.List<Tween>)Kit.Get(TweenManager.GetInstance(), "tweens"))
+            {
+                if (tween.target == hand.transform && tween.type == Tween.Type.Position && tween.from != tween.to)
+                {
+                    return "Hint: drag " + Nearest(tween.from) + " onto " + Nearest(tween.to);
+                }
+            }
+            return "Hint: tap " + Nearest(hand.transform.position);
+        }
+
+        private static string Nearest(Vector3 position)
+        {
+            GameObject nearest = null;
+            float distance = float.MaxValue;
+            foreach (Transform candidate in Object.FindObjectsOfType<Transform>())
+            {
+                bool tappable = candidate.GetComponent<Slotable>() != null || candidate.GetComponent<Button>() != null;
+                if (tappable && Vector3.Distance(candidate.position, position) < distance)
+                {
+                    distance = Vector3.Distance(candidate.position, position);
+                    nearest = candidate.gameObject;
+                }
+            }
+            return nearest == null ? "nothing" : PlayerLoop.HandleOf(nearest);
         }
 
         private static TutorialHand Hand(string name, Transform parent)

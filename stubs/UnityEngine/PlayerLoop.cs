@@ -237,7 +237,7 @@ namespace UnityEngine
                 if (c is Image img)
                 {
                     Sprite sp = img.overrideSprite;
-                    if (sp != null) parts.Add("sprite=" + sp.name);
+                    if (sp != null && !string.IsNullOrEmpty(sp.name)) parts.Add("sprite=" + sp.name);
                     if (img.fillAmount < 1f) parts.Add("fill=" + img.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
                 }
                 if (c is Toggle tg)
@@ -288,6 +288,23 @@ namespace UnityEngine
             foreach (Node n in all) if (n.handle.Replace(' ', '_') == want) return n.go;
             foreach (Node n in all) if (string.Equals(n.handle.Replace(' ', '_'), want, StringComparison.OrdinalIgnoreCase)) return n.go;
             Print("error: nothing called '" + handle + "' on screen (type show)");
+            return null;
+        }
+
+        // The handle show gives this object.
+        public static string HandleOf(GameObject go)
+        {
+            foreach (Node n in Flatten(BuildScreen())) if (n.go == go) return n.handle;
+            return go.name;
+        }
+
+        // A drop target that is hidden until the drag starts (the trash bin): found by its name among inactive objects.
+        private static GameObject FindHidden(string name)
+        {
+            foreach (SceneManagement.SceneData s in SceneManagement.SceneManager.AllScenes())
+                foreach (GameObject root in s.roots.ToArray())
+                    foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                        if (!t.gameObject.activeInHierarchy && t.gameObject.name.Replace(' ', '_') == name.Replace(' ', '_')) return t.gameObject;
             return null;
         }
 
@@ -363,7 +380,7 @@ namespace UnityEngine
         {
             GameObject src = Find(from);
             if (src == null) return false;
-            GameObject dst = Find(to);
+            GameObject dst = FindHidden(to) ?? Find(to);
             if (dst == null) return false;
             Vector2 p1 = ScreenPoint(src), p2 = ScreenPoint(dst);
             PointerEventData data = new PointerEventData(EventSystem.current)
