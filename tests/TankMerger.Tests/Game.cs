@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using TankMerger.Startup;
 using UnityEngine;
 using Xunit;
@@ -19,8 +20,26 @@ namespace TankMerger.Tests
                 Environment.SetEnvironmentVariable("TANKMERGER_ANALYTICS_LOG", Path.Combine(Path.GetTempPath(), "tankmerger-" + Guid.NewGuid() + ".log"));
             }
             Engine.Reset();
+            ForgetStaticListeners();
+            HUF.HufStandIn.Reset();
+            UnityEngine.Purchasing.StandInBilling.Reset();
             Program.Start();
             return acceptTerms ? Play("tap Accept") : Play("show");
+        }
+
+        // The game's static events outlive a scene; in one test process each game starts with none, as a new app would.
+        private static void ForgetStaticListeners()
+        {
+            foreach (Type type in typeof(GameController).Assembly.GetTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
+            }
         }
 
         public static string Play(params string[] commands)
