@@ -571,9 +571,10 @@ namespace TankMerger.Startup
             Kit.Tappable("HappyHour", menu, () => popups.ShowPopup(PopupsManager.Type.HappyHour), "HAPPY HOUR", 0, -360);
             Button underPopups = Kit.Tappable("OutsidePopup", popups.transform, popups.OutsidePopupsClicked, null, 0, 0, 1080, 1920);
             Kit.Set(popups, "underPopupsButton", underPopups.gameObject);
-            Kit.Set(popups, "bannerPlaceholder", Kit.Label("Banner", popups.transform, "Banner ad", 0, -900).gameObject);
-            PopupsSwipesController swipes = Kit.Add<PopupsSwipesController>("Swipes", popups.transform);
-            Kit.Set(popups, "popupsSwipesController", swipes);
+            GameObject banner = Kit.Label("Banner", popups.transform, "Banner ad", 0, -900).gameObject;
+            banner.SetActive(false);
+            Kit.Set(popups, "bannerPlaceholder", banner);
+            Kit.Set(popups, "popupsSwipesController", popups.gameObject.AddComponent<PopupsSwipesController>());
         }
 
         private static void BuildBase(Transform canvas, Transform hudRoot)

@@ -3,20 +3,17 @@ using UnityEngine;
 
 namespace TankMerger
 {
-    // A fixed set of objects kept as children of the pool; a free object is an inactive one.
-    // Users deactivate an object to give it back.
+    // A fixed set of objects kept as children of the pool. Users deactivate an object to give it back;
+    // when none is free, the one handed out longest ago is taken back and handed out again.
     public class ObjectPool : MonoBehaviour
     {
         public GameObject prefab;
         public int size = 10;
 
         private List<GameObject> objects;
+        private int nextIndex;
 
-        void Awake()
-        {
-            InitIfNeeded();
-        }
-
+        // The objects are made on first use, when the prefab and size have been set
         private void InitIfNeeded()
         {
             if (objects != null)
@@ -38,22 +35,33 @@ namespace TankMerger
             }
         }
 
-        // Returns an inactive object, activated, or null when all of them are in use
+        // Returns a free object, activated, or null when the pool has no objects
         public GameObject GetFreeObject()
         {
             InitIfNeeded();
 
-            for (int i = 0; i < objects.Count; ++i)
+            if (objects.Count == 0)
             {
-                if (objects[i] != null && !objects[i].activeSelf)
-                {
-                    objects[i].transform.SetAsLastSibling();
-                    objects[i].SetActive(true);
-                    return objects[i];
-                }
+                return null;
             }
 
-            return null;
+            int chosen = nextIndex;
+            for (int i = 0; i < objects.Count; ++i)
+            {
+                int index = (nextIndex + i) % objects.Count;
+                if (!objects[index].activeSelf)
+                {
+                    chosen = index;
+                    break;
+                }
+            }
+            nextIndex = (chosen + 1) % objects.Count;
+
+            GameObject obj = objects[chosen];
+            obj.SetActive(false);
+            obj.transform.SetAsLastSibling();
+            obj.SetActive(true);
+            return obj;
         }
 
         public List<T> GetAllObjectOfType<T>()
@@ -63,10 +71,7 @@ namespace TankMerger
             List<T> result = new List<T>();
             for (int i = 0; i < objects.Count; ++i)
             {
-                if (objects[i] != null)
-                {
-                    result.AddRange(objects[i].GetComponentsInChildren<T>(true));
-                }
+                result.AddRange(objects[i].GetComponentsInChildren<T>(true));
             }
             return result;
         }
