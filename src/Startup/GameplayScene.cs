@@ -378,6 +378,7 @@ namespace TankMerger.Startup
             Kit.Set(missions.partyTimeTimerObject.AddComponent<CountdownTimer>(), "prefsKeyLastTime", "party_time_timer");
             missions.partyTimeTimerText = Kit.Label("PartyTimeLeft", missions.partyTimeTimerObject.transform);
             missions.clientGameObject = Kit.Node("Customer", panel, 150, 0);
+            missions.clientGameObject.AddComponent<MissionVendorController>();
             missions.imageClientBody = Kit.Picture("CustomerBody", missions.clientGameObject.transform);
             missions.imageClientBody.gameObject.AddComponent<Animator>();
             missions.imageClientEyes = Kit.Picture("CustomerEyes", missions.clientGameObject.transform);
