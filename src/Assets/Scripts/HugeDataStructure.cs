@@ -618,7 +618,7 @@ namespace TankMerger
 
             float percentString = 0;
 
-            if (current >= max * 0.5)
+            if (current > max * 0.5)
                 percentString = 0.5f;
 
             while (true)

@@ -85,6 +85,7 @@ namespace TankMerger
                 missionVisual.watchAdButton.gameObject.SetActive(isMissionCompleted == false && isAdAvailable);
                 missionVisual.watchAdInactiveButton.gameObject.SetActive(isMissionCompleted == false && isAdAvailable == false);
                 missionVisual.imageCheckmark.SetActive(isMissionCompleted);
+                missionVisual.skipObject.SetActive(isMissionCompleted == false);
             }
         }
 
