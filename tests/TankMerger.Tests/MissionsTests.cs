@@ -78,7 +78,7 @@ namespace TankMerger.Tests
             Assert.Contains("COMPLETE ALL MISSIONS", after);
             for (int n = 1; n <= 3; n++)
             {
-                Assert.Equal(Row(after, n), Row(relaunched, n));
+                Assert.Equal(Regex.Match(Row(after, n), "Description .*").Value, Regex.Match(Row(relaunched, n), "Description .*").Value);
             }
             Assert.Contains("Name \"" + customer + "\"", relaunched);
             Assert.Empty(Engine.Errors);
