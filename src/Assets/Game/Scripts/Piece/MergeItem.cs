@@ -315,6 +315,7 @@ namespace TankMerger {
         private void MergeWithOtherItem(MergeItem otherPiece) {
             long count = GetMergesCount();
             PlayerPrefs.SetString(PREFS_MERGE_COUNT , (count + 1).ToString());
+            AnalyticsManager.LogSushiMergeEvent(AnalyticsManager.SushiMergeEvent.ItemMerged , tier + 1);
 
             SetDraggedState(false);
 
