@@ -1,5 +1,5 @@
 // Stand-in for UTNotifications (namespace UTNotifications: Manager). No device notifications: each scheduled
-// notification is kept in Manager.Instance.ScheduledNotifications and printed to standard output
+// notification is kept in Manager.Instance.ScheduledNotifications and printed with the player loop's output
 // ("notification scheduled: <title> in <seconds>s"); cancelling clears them.
 using System;
 using System.Collections.Generic;
@@ -44,7 +44,7 @@ namespace UTNotifications
         {
             scheduled.RemoveAll(n => n.Id == id);
             scheduled.Add(new ScheduledNotification(id, title, text, triggerInSeconds));
-            Console.WriteLine("notification scheduled: " + title + " in " + triggerInSeconds + "s");
+            UnityEngine.PlayerLoop.Print("notification scheduled: " + title + " in " + triggerInSeconds + "s");
         }
 
         public void CancelAllNotifications()
