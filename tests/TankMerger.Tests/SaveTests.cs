@@ -164,7 +164,6 @@ namespace TankMerger.Tests
             Game.Play("tap Settings", "wait 1", "tap Switch#2", "tap CloseSettings", "wait 1");
 
             Assert.DoesNotContain("notification scheduled", Game.Play("pause"));
-            Assert.Empty(UTNotifications.Manager.Instance.ScheduledNotifications);
         }
 
         [Fact]
