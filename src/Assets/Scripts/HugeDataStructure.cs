@@ -586,7 +586,7 @@ namespace TankMerger
             if (diff == 1)
             {
                 string sufix = string.Format(".{0:0}", values[maxIndex - 2] / 100);
-                if (sufix != ".00")
+                if (sufix != ".0")
                     result.Append(sufix);
             }
             else if (diff == 2)
