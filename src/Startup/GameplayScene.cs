@@ -404,6 +404,7 @@ namespace TankMerger.Startup
                 controller.explosionsPositions = Points("BossExplosion" + (i + 1) + "_", controller.transform, 3, 0, 100);
                 controller.mainCannonPosition = Kit.Node("Cannon", controller.transform, 0, -150).transform;
                 controller.gameObject.SetActive(false);
+                boss.bossObjects[i] = controller;
             }
             boss.explosionParticlesContainer = Kit.Node("BossExplosionEffects", root).transform;
             Kit.Add<ParticleSystem>("Explosion", boss.explosionParticlesContainer);
@@ -509,16 +510,26 @@ namespace TankMerger.Startup
             tutorial.mergeSameTiersTip = Tip("MergeSameTiersTip", root, "Merge tanks of the same level to get a better one!");
             tutorial.openShopTip = Tip("ShopTip", root, "Open the shop to buy tanks!");
             tutorial.missionsTip = Tip("MissionsTip", root, "Check your missions!");
-            PlayerLoop.ShowHeader.Add(() => Hint(tutorial.tutorialHand));
+            PlayerLoop.ShowHeader.Add(Hints);
+        }
+
+        // Every tutorial hand on screen (the tutorial's, the shop's, a frozen tank's), one line each.
+        private static string Hints()
+        {
+            System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+            foreach (TutorialHand hand in Object.FindObjectsOfType<TutorialHand>())
+            {
+                if (hand.image != null && hand.image.enabled)
+                {
+                    lines.Add(Hint(hand));
+                }
+            }
+            return lines.Count == 0 ? null : string.Join("\n", lines);
         }
 
         // The tutorial hand as a line of text: what it points at, or the drag it shows.
         private static string Hint(TutorialHand hand)
         {
-            if (hand == null || !hand.gameObject.activeInHierarchy)
-            {
-                return null;
-            }
             foreach (Tween tween in (System.Collections.Generic.List<Tween>)Kit.Get(TweenManager.GetInstance(), "tweens"))
             {
                 if (tween.target == hand.transform && tween.type == Tween.Type.Position && tween.from != tween.to)
