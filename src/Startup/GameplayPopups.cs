@@ -550,15 +550,15 @@ namespace TankMerger.Startup
         }
 
         // ---------------------------------------------------------------------------------------------------------
-        // Zeppelin (UFO) offer
+        // UFO offer
 
         private static Popup UfoOffer(PopupsManager.Type type, Transform parent, PopupsManager manager)
         {
             PopupUfoOffer popup = Root<PopupUfoOffer>(type, parent, out Transform frame);
-            Title(frame, "Zeppelin bonus!");
+            Title(frame, "UFO bonus!");
             Kit.Set(popup, "textHardCurrency", GemsCounter(frame, manager));
             Kit.Set(popup, "ufo", FindInScene<UfoController>(parent));
-            Kit.Set(popup, "ufoImage", Kit.Picture("Zeppelin", frame, Kit.Art("zeppelin"), 0, 350, 400, 250));
+            Kit.Set(popup, "ufoImage", Kit.Picture("UfoPicture", frame, Kit.Art("ufo"), 0, 350, 400, 250));
 
             // One panel per UfoManager.OfferType, in enum order (FireMode, CoinsMultiplier, GoldenBox, HappyHour).
             GameObject fireMode = Group("FireModeOffer", frame, 0, 50, FrameWidth, 300);
@@ -583,7 +583,7 @@ namespace TankMerger.Startup
             Kit.Set(popup, "buttonWatchAd", watchAd);
             Kit.Set(popup, "buttonWatchAdInactive", Kit.Tappable("AdUnavailable", frame, null, "NO AD", -220, -250, 320, 120));
             Kit.Set(popup, "buttonUpgradeHC", Kit.Tappable("BuyForHC", frame, popup.OnClickHardCurrency, "GET IT (GEMS)", 220, -250, 320, 120));
-            Button close = Kit.Tappable("CloseZeppelin", frame, popup.OnClickClose, "X", CornerX, HeaderY, 100, 100);
+            Button close = Kit.Tappable("CloseUfo", frame, popup.OnClickClose, "X", CornerX, HeaderY, 100, 100);
             close.onClick.AddListener(popup.Close);
             Kit.Set(popup, "buttonClose", close);
             Kit.Set(popup, "tutorialHand", Hand("TutorialHand", frame, 220, -250));

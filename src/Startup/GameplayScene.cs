@@ -30,6 +30,7 @@ namespace TankMerger.Startup
             GameObject happyHour = Kit.Node("HappyHour", managers);
             Kit.Set(happyHour.AddComponent<CountdownTimer>(), "prefsKeyLastTime", "happy_hour_timer");
             happyHour.AddComponent<HappyHourManager>();
+            Kit.Set(managers.gameObject.AddComponent<CoinsBagManager>(), "coinsBagPrefab", CoinsBagPrefab());
             foreach (ProductInfo product in HConfigs.GetConfig<ProductsConfig>().products)
             {
                 StandInBilling.SetPrice(product.ShopId, product.PriceCents / 100m, "USD");
@@ -79,6 +80,14 @@ namespace TankMerger.Startup
             ad.closeButton = Kit.Tappable("CloseAd", ad.transform, ad.Close, "X", 450, 850).gameObject;
             ad.gameObject.SetActive(false);
             adManager.placeholderAd = ad;
+        }
+
+        private static ItemCoinBag CoinsBagPrefab()
+        {
+            GameObject bag = Engine.NewPrefab("CoinsBag");
+            bag.AddComponent<RectTransform>().sizeDelta = new Vector2(180, 180);
+            bag.AddComponent<Image>().sprite = Kit.Art("coins_bag");
+            return bag.AddComponent<ItemCoinBag>();
         }
 
         private static void BuildEconomy(Transform managers)
@@ -473,13 +482,14 @@ namespace TankMerger.Startup
             UfoController ufo = Kit.Add<UfoController>("Ufo", sky, -700, 0, 200, 120);
             ufoManager.ufo = ufo;
             Kit.Set(ufo, "startPosition", Kit.Node("UfoStart", sky, -700, 0).transform);
-            Kit.Set(ufo, "endPosition", Kit.Node("UfoEnd", sky, 700, 0).transform);
+            Kit.Set(ufo, "endPosition", Kit.Node("UfoEnd", sky, -700, 0).transform);
             Kit.Set(ufo, "leftSideTurnPosition", Kit.Node("UfoTurnLeft", sky, -400, 0).transform);
             Kit.Set(ufo, "rightSideTurnPosition", Kit.Node("UfoTurnRight", sky, 400, 0).transform);
             Kit.Set(ufo, "ufoTutorialPosition", Kit.Node("UfoTutorial", sky, 0, 0).transform);
             Kit.Set(ufo, "ufoImage", ufo.gameObject.AddComponent<Image>());
             Kit.Set(ufo, "ufoImages", Kit.Arts("ufo", System.Enum.GetValues(typeof(UfoManager.OfferType)).Length));
             ufo.gameObject.AddComponent<Button>().onClick.AddListener(ufo.OnClicked);
+            ufo.gameObject.SetActive(false);
         }
 
         private static UfoManager.TimerObject Timer(string name, Transform parent, float x, float y)
