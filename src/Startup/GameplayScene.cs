@@ -230,6 +230,7 @@ namespace TankMerger.Startup
             Kit.Set(item, "simpleIcon", icon);
             item.imageDraggable = Kit.Picture("Dragged", tank.transform);
             item.particlesFreeze = Kit.Add<ParticleSystem>("Freeze", tank.transform);
+            Kit.Picture("Ice", item.particlesFreeze.transform, Kit.Art("ice"));
             return tank;
         }
 
@@ -272,6 +273,9 @@ namespace TankMerger.Startup
             Kit.Set(enemies, "retreatAnimationTime", 0.5f);
 
             HpBarController hpBar = Kit.Add<HpBarController>("EnemyHP", root, 0, 150, 400, 40);
+            Kit.Set(hpBar, "imageHp", Kit.Picture("Fill", hpBar.transform, null, 0, 0, 400, 40));
+            Kit.Set(hpBar, "textHp", Kit.Label("Text", hpBar.transform));
+            hpBar.gameObject.SetActive(false);
             Kit.Set(enemies, "hpBar", hpBar);
             EnemiesDefeatedIndicator indicator = Kit.Add<EnemiesDefeatedIndicator>("EnemiesDefeated", root, 400, 150);
             Kit.Set(indicator, "textfield", Kit.Label("Count", indicator.transform));
@@ -404,6 +408,7 @@ namespace TankMerger.Startup
                 controller.explosionsPositions = Points("BossExplosion" + (i + 1) + "_", controller.transform, 3, 0, 100);
                 controller.mainCannonPosition = Kit.Node("Cannon", controller.transform, 0, -150).transform;
                 controller.gameObject.SetActive(false);
+                boss.bossObjects[i] = controller;
             }
             boss.explosionParticlesContainer = Kit.Node("BossExplosionEffects", root).transform;
             Kit.Add<ParticleSystem>("Explosion", boss.explosionParticlesContainer);
