@@ -1,6 +1,6 @@
 namespace TankMerger.Enemies
 {
-    // Waves of enemies from EnemiesConfig, fought one enemy at a time; past the last wave the last one repeats.
+    // Waves of enemies, fought one enemy at a time; each wave is the EnemiesConfig group the bosses defeated allow.
     public class WavesProgression
     {
         private readonly EnemyGroupDescription[] waves;
@@ -30,9 +30,20 @@ namespace TankMerger.Enemies
             return this.currentEnemy;
         }
 
+        // The enemy group fought now: the last one whose requiredBossesDefeated the player has reached.
         public int GetCurrentWaveNumber()
         {
-            return System.Math.Min(this.wavesBeaten, this.waves.Length - 1);
+            int bossesDefeated = BossManager.GetInstance().GetBossesDefeated();
+            int group = 0;
+            for (int i = 0; i < this.waves.Length; i++)
+            {
+                if (this.waves[i].requiredBossesDefeated <= bossesDefeated)
+                {
+                    group = i;
+                }
+            }
+
+            return group;
         }
 
         public void MarkEnemyDefeated()
@@ -57,35 +68,15 @@ namespace TankMerger.Enemies
 
         public int GetEnemiesRequiredForNextBoss()
         {
-            int firstWave = this.GetFirstWaveAfterLastBoss();
-            int lastWave = this.GetWavesRequiredForNextBoss();
-
-            int enemies = 0;
-            for (int wave = firstWave; wave < lastWave; wave++)
-            {
-                enemies += this.GetWave(wave).groupSize;
-            }
-
-            return enemies;
+            int waves = this.GetWavesRequiredForNextBoss() - this.GetFirstWaveAfterLastBoss();
+            return waves * this.GetCurrentWave().groupSize;
         }
 
         public int GetEnemiesDefeatedSinceLastBoss()
         {
             int firstWave = this.GetFirstWaveAfterLastBoss();
-            int lastWave = this.GetWavesRequiredForNextBoss();
-
-            int enemies = 0;
-            for (int wave = firstWave; wave < lastWave && wave < this.wavesBeaten; wave++)
-            {
-                enemies += this.GetWave(wave).groupSize;
-            }
-
-            if (this.wavesBeaten >= firstWave && this.wavesBeaten < lastWave)
-            {
-                enemies += this.enemiesDefeatedInWave;
-            }
-
-            return enemies;
+            int wavesBeatenSinceLastBoss = System.Math.Max(0, this.wavesBeaten - firstWave);
+            return wavesBeatenSinceLastBoss * this.GetCurrentWave().groupSize + this.enemiesDefeatedInWave;
         }
 
         public EnemiesSaveData GetSaveData()
@@ -117,12 +108,7 @@ namespace TankMerger.Enemies
 
         private EnemyGroupDescription GetCurrentWave()
         {
-            return this.GetWave(this.wavesBeaten);
-        }
-
-        private EnemyGroupDescription GetWave(int wave)
-        {
-            return this.waves[System.Math.Min(wave, this.waves.Length - 1)];
+            return this.waves[this.GetCurrentWaveNumber()];
         }
     }
 }
