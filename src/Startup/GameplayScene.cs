@@ -239,6 +239,7 @@ namespace TankMerger.Startup
             Kit.Set(item, "simpleIcon", icon);
             item.imageDraggable = Kit.Picture("Dragged", tank.transform);
             item.particlesFreeze = Kit.Add<ParticleSystem>("Freeze", tank.transform);
+            Kit.Picture("Ice", item.particlesFreeze.transform, Kit.Art("ice"));
             return tank;
         }
 
@@ -281,6 +282,9 @@ namespace TankMerger.Startup
             Kit.Set(enemies, "retreatAnimationTime", 0.5f);
 
             HpBarController hpBar = Kit.Add<HpBarController>("EnemyHP", root, 0, 150, 400, 40);
+            Kit.Set(hpBar, "imageHp", Kit.Picture("Fill", hpBar.transform, null, 0, 0, 400, 40));
+            Kit.Set(hpBar, "textHp", Kit.Label("Text", hpBar.transform));
+            hpBar.gameObject.SetActive(false);
             Kit.Set(enemies, "hpBar", hpBar);
             EnemiesDefeatedIndicator indicator = Kit.Add<EnemiesDefeatedIndicator>("EnemiesDefeated", root, 400, 150);
             Kit.Set(indicator, "textfield", Kit.Label("Count", indicator.transform));

@@ -174,13 +174,13 @@ namespace TankMerger.Tests
         [Fact]
         public void GeneratorPastTheMysteryTierMakesEveryTenthBoxAMysteryBox()
         {
-            StartAtTier(5);
-            string screen = Game.Play("wait 75", "show");
-            // The tutorial's first box and nine from the generator, one every 8 s.
+            StartAtTier(5, "{\"MergeEconomyConfig\": {\"secondsBetweenAppearancesOfCoinBags\": 1000}}");
+            string screen = Game.Play("wait 185", "show");
+            // The tutorial's first box and nine from the generator, one every 20 s.
             Assert.Equal(10, screen.Split('\n').Count(line => line.Contains("sprite=regular_box")));
             Assert.DoesNotContain("mystery_box", screen);
 
-            screen = Game.Play("wait 8", "show");
+            screen = Game.Play("wait 25", "show");
             screen = Game.Play("tap " + HandleOf(screen, "sprite=mystery_box"), "show");
             Assert.Contains("MysteryTitle \"Mystery box!\"", screen);
             Assert.Contains("YouGot \"You got\"", screen);
@@ -207,7 +207,7 @@ namespace TankMerger.Tests
             Assert.Contains("Coins#2 \"+19.5 k\"", screen);
 
             screen = Game.Play("tap Claim", "wait 20", "tap CoinsBag(Clone)", "tap BuyForHC", "wait 1.5", "show");
-            Assert.Contains("Coins#2 \"+39.0 k\"", screen);
+            Assert.Contains("Coins#2 \"+39 k\"", screen);
             Assert.Contains("HardCurrency \"2\"", screen);
         }
 
