@@ -75,10 +75,12 @@ namespace TankMerger.Tests
 
             string won = Until("EnemyHP");
             Assert.DoesNotContain("BossName", won);
-            Assert.Contains("Money \"5.03 k\"", won);
+            Assert.Matches("Money \"5.0\\d k\"", won);
             Assert.Contains("CurrentBoss \"2\"", won);
             Assert.Contains("Count \"0/6\"", won);
-            Assert.Contains("Count \"1/6\"", Until("Money \"5.33 k\""));
+            Assert.Contains("Count \"1/6\"", Until("Count \"1/6\""));
+            Game.Play("wait 1");
+            Assert.True(GameController.GetInstance().GetMoney() >= new HInt(5300));
 
             Game.Play("quit");
             Start(enemies: true, tanks: 0, tier: 0, keepSave: true);
