@@ -219,9 +219,9 @@ namespace TankMerger.Startup
             gift.countdownTimer.prefsKeyLastTime = "shop_free_gift_last_time";
             shop.panelGiftBox = gift.gameObject;
 
-            // The free coins for an ad (the shop keeps it hidden, as the game does).
+            // The free coins for an ad, once they are unlocked.
             shop.panelFreeCoinsAd = Group("FreeCoinsPanel", frame, 0, 300, FrameWidth, 140);
-            shop.textFreeCoinsValue = Kit.Label("FreeCoinsValue", shop.panelFreeCoinsAd.transform, "+0", -250, 0);
+            shop.textFreeCoinsValue = Kit.Label("FreeCoinsValue", shop.panelFreeCoinsAd.transform, "0", -250, 0);
             Kit.Tappable("FreeCoins", shop.panelFreeCoinsAd.transform, shop.OnClickWatchFreeCoinsAd, "FREE", 300, 0);
 
             shop.scrollboxContent = Kit.Node("Items", frame, 0, 100, FrameWidth, 1000).transform;

@@ -310,7 +310,8 @@ namespace TankMerger
                 return;
             }
 
-            panelFreeCoinsAd.SetActive(false);
+            panelFreeCoinsAd.SetActive(IsFreeCoinsAdUnlocked());
+            textFreeCoinsValue.text = GetCoinsForAdAmount().Repr();
         }
 
         public bool IsFreeCoinsAdUnlocked()
