@@ -308,7 +308,9 @@ namespace TankMerger.Startup
             Button shop = Kit.Tappable("Shop", root, () => PopupsManager.GetInstance().ShowPopup(PopupsManager.Type.Shop), "SHOP", 400, -800);
             hud.buttonShop = shop.gameObject;
             hud.buttonShopCenter = shop.transform;
-            Kit.Set(hud, "buttonShopNewLabel", Kit.Label("New", shop.transform, "NEW", 80, 60).gameObject);
+            GameObject shopNewLabel = Kit.Label("New", shop.transform, "NEW", 80, 60).gameObject;
+            shopNewLabel.SetActive(false);
+            Kit.Set(hud, "buttonShopNewLabel", shopNewLabel);
 
             TrashBin trash = Kit.Add<TrashBin>("TrashBin", root, -400, -800, 200, 200);
             trash.dropArea = trash.GetComponent<RectTransform>();
@@ -571,7 +573,9 @@ namespace TankMerger.Startup
             Kit.Tappable("HappyHour", menu, () => popups.ShowPopup(PopupsManager.Type.HappyHour), "HAPPY HOUR", 0, -360);
             Button underPopups = Kit.Tappable("OutsidePopup", popups.transform, popups.OutsidePopupsClicked, null, 0, 0, 1080, 1920);
             Kit.Set(popups, "underPopupsButton", underPopups.gameObject);
-            Kit.Set(popups, "bannerPlaceholder", Kit.Label("Banner", popups.transform, "Banner ad", 0, -900).gameObject);
+            GameObject banner = Kit.Label("Banner", popups.transform, "Banner ad", 0, -900).gameObject;
+            banner.SetActive(false);
+            Kit.Set(popups, "bannerPlaceholder", banner);
             PopupsSwipesController swipes = Kit.Add<PopupsSwipesController>("Swipes", popups.transform);
             Kit.Set(popups, "popupsSwipesController", swipes);
         }
