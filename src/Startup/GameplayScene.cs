@@ -321,7 +321,9 @@ namespace TankMerger.Startup
             Button shop = Kit.Tappable("Shop", root, () => PopupsManager.GetInstance().ShowPopup(PopupsManager.Type.Shop), "SHOP", 400, -800);
             hud.buttonShop = shop.gameObject;
             hud.buttonShopCenter = shop.transform;
-            Kit.Set(hud, "buttonShopNewLabel", Kit.Label("New", shop.transform, "NEW", 80, 60).gameObject);
+            GameObject shopNewLabel = Kit.Label("New", shop.transform, "NEW", 80, 60).gameObject;
+            shopNewLabel.SetActive(false);
+            Kit.Set(hud, "buttonShopNewLabel", shopNewLabel);
 
             TrashBin trash = Kit.Add<TrashBin>("TrashBin", root, -400, -800, 200, 200);
             trash.dropArea = trash.GetComponent<RectTransform>();
