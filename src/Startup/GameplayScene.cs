@@ -11,8 +11,9 @@ using UnityEngine.UI;
 
 namespace TankMerger.Startup
 {
-    // The Gameplay scene: managers first (the ones after them reach them in Awake), then the table, the HUD and the tutorial,
-    // the GameController (its Start reads what their Start set up), the popups, the base view and the placeholder ad on top.
+    // The Gameplay scene: managers first (the ones after them reach them in Awake), then the table, the HUD, the base view and
+    // the tutorial, the popups (hidden in Start before anything shows one), the GameController (its Start reads what their
+    // Start set up) and the placeholder ad on top.
     public static class GameplayScene
     {
         public const int TIERS = 20;
@@ -66,13 +67,13 @@ namespace TankMerger.Startup
             BuildBoss(canvas, hudRoot, table);
             BuildUfo(hudRoot, managers, generator);
             BuildTutorial(canvas);
-            game.transform.SetAsLastSibling();
 
             Transform popupsRoot = Kit.Node("Popups", canvas, 0, 0, 1080, 1920).transform;
             PopupsManager popupsManager = popupsRoot.gameObject.AddComponent<PopupsManager>();
             BuildMenuButtons(hudRoot, popupsManager);
             BuildBase(canvas, hudRoot);
             popupsManager.popups = GameplayPopups.Build(popupsRoot, popupsManager);
+            game.transform.SetAsLastSibling();
 
             PlaceholderAd ad = Kit.Add<PlaceholderAd>("Ad", canvas, 0, 0, 1080, 1920);
             Kit.Label("Text", ad.transform, "Advertisement");
@@ -603,6 +604,7 @@ namespace TankMerger.Startup
             }
             baseManager.buttonOpenBaseShop = Kit.Tappable("BaseShop", view.transform, baseManager.OnClickOpenShop, "UPGRADES", 0, -700).gameObject;
             Kit.Tappable("CloseBase", view.transform, baseManager.HideBaseView, "BACK", -400, 850);
+            view.transform.SetSiblingIndex(hudRoot.GetSiblingIndex() + 1);
             view.SetActive(false);
         }
     }

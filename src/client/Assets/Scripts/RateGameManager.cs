@@ -29,6 +29,10 @@ namespace TankMerger
         private static void IncrementPartyActivationsCount()
         {
             int lastActivationCount = GetPartyActivationCount();
+            if (GameAlreadyRated == lastActivationCount)
+            {
+                return;
+            }
             PlayerPrefs.SetInt(PREFS_KEY_PARTY_ACTIVATION_COUNT, lastActivationCount + 1);
             PlayerPrefs.Save();
         }
