@@ -23,10 +23,10 @@ namespace TankMerger.Tests
             Start();
             Game.Find<GameController>().AddMoney(5000);
 
-            Game.Play("tap ShowBase", "tap BaseShop");
-            Assert.Contains("Name#2 \"Factory level 2\"", Game.Play("show"));
-            Game.Play("tap BuyBuilding#2", "wait 2");
-            string screen = Game.Play("show");
+            string screen = Game.Play("tap ShowBase", "tap BaseShop", "show");
+            Assert.Contains("Name#2 \"Factory level 2\"", screen);
+            Assert.True(screen.IndexOf("BaseView") < screen.IndexOf("BaseShopPopup"), "the shop opens over the base view");
+            screen = Game.Play("tap BuyBuilding#2", "wait 2", "show");
 
             Assert.Contains("FACTORY sprite=factory_1", screen);
             Assert.Contains("Money \"0\"", screen);
@@ -109,6 +109,7 @@ namespace TankMerger.Tests
             {
                 Assert.DoesNotContain("RateGamePopup", Party());
             }
+            Assert.Empty(Engine.Errors);
         }
 
         // The event reward popup of a started party (the missions' job), claimed.
@@ -123,6 +124,7 @@ namespace TankMerger.Tests
         {
             string screen = StartWithRemoteVersion("1.0.0", "1.1.0", "show");
             Assert.Contains("UpdateGamePopup", screen);
+            Assert.Contains("Later", screen);
             Assert.Contains(StoreUrl, Game.Play("tap Update"));
             Assert.DoesNotContain("UpdateGamePopup", Game.Play("tap Later", "show"));
         }
@@ -169,6 +171,26 @@ namespace TankMerger.Tests
 
             Start(keepSave: true);
             Assert.Contains("Money \"5 k\"", Game.Play("show"));
+        }
+
+        [Fact]
+        public void AnIntermissionAfterTheHappyHourLeadsToItsReward()
+        {
+            Start();
+            Game.Find<GameController>().UpdateHighestSushiDiscovered(3);
+            Game.Play("tap HappyHour", "tap Activate", "wait 2", "tap CloseAd", "tap CloseHappyHour", "wait 61");
+            // The bonus timers and the ad's length run on the clock (Utils.GetEpochTime), not on the frames `wait` runs.
+            PlayerPrefs.SetInt("happy_hour_timer", PlayerPrefs.GetInt("happy_hour_timer") - 120);
+            Assert.Contains("IntermissionsIntroPopup", Game.Play("wait 1", "show"));
+            string screen = Game.Play("wait 4", "show");
+            Assert.Contains("IntermissionsMiddlePopup", screen);
+            Assert.Contains("CloseAd", screen);
+
+            PlayerPrefs.SetInt("last_remembered_time", PlayerPrefs.GetInt("last_remembered_time") - 10);
+            screen = Game.Play("tap CloseAd", "show");
+            Assert.Contains("IntermissionsRewardPopup", screen);
+            Assert.Contains("Box(Clone)#2 sprite=gift_box", Game.Play("tap IntermissionsRewardPopup", "wait 1", "show"));
+            Assert.Empty(Engine.Errors);
         }
     }
 }
