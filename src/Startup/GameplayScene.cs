@@ -11,9 +11,9 @@ using UnityEngine.UI;
 
 namespace TankMerger.Startup
 {
-    // The Gameplay scene: managers first (the ones after them reach them in Awake), then the table, the HUD, the base view and
-    // the tutorial, the popups (hidden in Start before anything shows one), the GameController (its Start reads what their
-    // Start set up) and the placeholder ad on top.
+    // The Gameplay scene: managers first (the ones after them reach them in Awake), then the table, the HUD, the tutorial, the
+    // base view, the popups (hidden in Start before anything shows one), the GameController (its Start reads what their Start
+    // set up) and the placeholder ad on top.
     public static class GameplayScene
     {
         public const int TIERS = 20;
@@ -604,7 +604,8 @@ namespace TankMerger.Startup
             }
             baseManager.buttonOpenBaseShop = Kit.Tappable("BaseShop", view.transform, baseManager.OnClickOpenShop, "UPGRADES", 0, -700).gameObject;
             Kit.Tappable("CloseBase", view.transform, baseManager.HideBaseView, "BACK", -400, 850);
-            view.transform.SetSiblingIndex(hudRoot.GetSiblingIndex() + 1);
+            // Over the game and under the popups: the base shop opens on it.
+            view.transform.SetSiblingIndex(canvas.Find("Popups").GetSiblingIndex());
             view.SetActive(false);
         }
     }
