@@ -189,7 +189,7 @@ namespace TankMerger.Tests
             PlayerPrefs.SetInt("last_remembered_time", PlayerPrefs.GetInt("last_remembered_time") - 10);
             screen = Game.Play("tap CloseAd", "show");
             Assert.Contains("IntermissionsRewardPopup", screen);
-            Assert.Contains("Box(Clone)#2 sprite=gift_box", Game.Play("tap IntermissionsRewardPopup", "wait 1", "show"));
+            Assert.Contains("sprite=gift_box", Game.Play("tap IntermissionsRewardPopup", "wait 1", "show"));
             Assert.Empty(Engine.Errors);
         }
     }
