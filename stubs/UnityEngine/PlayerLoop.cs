@@ -156,7 +156,6 @@ namespace UnityEngine
         {
             public GameObject go;
             public string text;      // what the object shows, or null
-            public bool visible;
             public bool printed;
             public string handle;
             public readonly List<Node> kids = new List<Node>();
@@ -203,7 +202,7 @@ namespace UnityEngine
             if (go.m_Destroyed || !go.m_ActiveSelf) return null;
             CanvasGroup group = go.GetComponent<CanvasGroup>();
             if (group != null && group.enabled && group.alpha <= 0f) visible = false;
-            Node n = new Node { go = go, visible = visible };
+            Node n = new Node { go = go };
             if (visible) n.text = Describe(go);
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
             {
@@ -336,19 +335,12 @@ namespace UnityEngine
             }
         }
 
-        private static RaycastResult Hit(GameObject go, Vector2 p) => new RaycastResult { gameObject = go, screenPosition = p, worldPosition = p };
-
         private static bool Tap(string handle)
         {
             GameObject target = Find(handle);
             if (target == null) return false;
             Vector2 p = ScreenPoint(target);
-            PointerEventData data = new PointerEventData(EventSystem.current)
-            {
-                pointerId = 0, position = p, pressPosition = p, eligibleForClick = true, clickCount = 1,
-                pointerEnter = target, rawPointerPress = target, clickTime = Time.unscaledTime,
-            };
-            data.pointerCurrentRaycast = data.pointerPressRaycast = Hit(target, p);
+            PointerEventData data = new PointerEventData(EventSystem.current) { pointerId = 0, position = p };
 
             GameObject press = FindUp<IPointerDownHandler>(target);
             GameObject click = null;
@@ -362,7 +354,6 @@ namespace UnityEngine
                 Print("error: nothing to tap on '" + handle + "'");
                 return true;
             }
-            data.pointerPress = press ?? click;
             Send<IPointerDownHandler>(press, h => h.OnPointerDown(data));
             Send<IPointerUpHandler>(press, h => h.OnPointerUp(data));
             if (click != null)
@@ -371,8 +362,6 @@ namespace UnityEngine
                 Send<Button>(click, b => b.Press());
                 Send<Toggle>(click, t => t.Press());
             }
-            data.pointerPress = null;
-            data.eligibleForClick = false;
             return true;
         }
 
@@ -383,11 +372,7 @@ namespace UnityEngine
             GameObject dst = FindHidden(to) ?? Find(to);
             if (dst == null) return false;
             Vector2 p1 = ScreenPoint(src), p2 = ScreenPoint(dst);
-            PointerEventData data = new PointerEventData(EventSystem.current)
-            {
-                pointerId = 0, position = p1, pressPosition = p1, eligibleForClick = true, pointerEnter = src, rawPointerPress = src,
-            };
-            data.pointerCurrentRaycast = data.pointerPressRaycast = Hit(src, p1);
+            PointerEventData data = new PointerEventData(EventSystem.current) { pointerId = 0, position = p1 };
 
             GameObject press = FindUp<IPointerDownHandler>(src);
             GameObject dragged = FindUp<IDragHandler>(src) ?? FindUp<IBeginDragHandler>(src);
@@ -396,31 +381,20 @@ namespace UnityEngine
                 Print("error: nothing to drag on '" + from + "'");
                 return true;
             }
-            data.pointerPress = press;
             Send<IPointerDownHandler>(press, h => h.OnPointerDown(data));
 
-            data.pointerDrag = dragged;
             data.dragging = true;
-            data.eligibleForClick = false;
             Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
             const int steps = 4;
             for (int i = 1; i <= steps; i++)
             {
-                Vector2 next = Vector2.LerpUnclamped(p1, p2, (float)i / steps);
-                data.delta = next - data.position;
-                data.position = next;
-                GameObject over = i == steps ? dst : src;
-                data.pointerEnter = over;
-                data.pointerCurrentRaycast = Hit(over, next);
+                data.position = Vector2.LerpUnclamped(p1, p2, (float)i / steps);
                 Send<IDragHandler>(dragged, h => h.OnDrag(data));
             }
             Engine.Frame();
-            data.delta = Vector2.zero;
             Send<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
             Send<IPointerUpHandler>(press, h => h.OnPointerUp(data));
             data.dragging = false;
-            data.pointerDrag = null;
-            data.pointerPress = null;
             return true;
         }
 
