@@ -385,7 +385,7 @@ namespace UnityEngine
             if (c is Behaviour b)
             {
                 if (b.m_Live) UpdateBehaviour(b, false);
-                if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invoker.Cancel(mb, null); }
+                if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invoker.Cancel(mb); }
                 if (b.m_Awoken)
                 {
                     Magic m = Magic.Of(b.GetType());
@@ -426,13 +426,6 @@ namespace UnityEngine
             foreach (GameObject go in AllObjects(includeInactive))
                 foreach (Component c in go.m_Components.ToArray())
                     if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
-        }
-
-        internal static string PathOf(GameObject go)
-        {
-            string p = go.name;
-            for (Transform t = go.m_Transform.m_Parent; t != null; t = t.m_Parent) p = t.gameObject.name + "/" + p;
-            return p;
         }
 
         // The Transform class has a protected constructor (components come from AddComponent); this is the engine's own.
