@@ -13,7 +13,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -47,17 +46,13 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { lock (gate) { Clear(key); Data.ints[key] = value; } }
-        public static void SetFloat(string key, float value) { lock (gate) { Clear(key); Data.floats[key] = value; } }
         public static void SetString(string key, string value) { lock (gate) { Clear(key); Data.strings[key] = value ?? ""; } }
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) { lock (gate) return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) { lock (gate) return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) { lock (gate) return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static bool HasKey(string key) { lock (gate) return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
+        public static bool HasKey(string key) { lock (gate) return Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) Clear(key); }
-        public static void DeleteAll() { lock (gate) { Data.ints.Clear(); Data.floats.Clear(); Data.strings.Clear(); } }
 
         public static void Save()
         {
@@ -75,7 +70,6 @@ namespace UnityEngine
         private static void Clear(string key)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
 

@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         private static int nextHandle;
         public readonly int handle = ++nextHandle;
         public string name;
-        public int buildIndex = -1;
         public bool loaded;
         public bool activated;
         public bool unloading;
@@ -28,11 +27,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.loaded;
         public int handle => data?.handle ?? 0;
-        public int rootCount => data?.roots.Count ?? 0;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data == null ? new GameObject[0] : data.roots.FindAll(g => !g.m_Destroyed).ToArray();
         public void GetRootGameObjects(List<GameObject> rootGameObjects)
         {
@@ -40,8 +36,6 @@ namespace UnityEngine.SceneManagement
             if (data != null) rootGameObjects.AddRange(GetRootGameObjects());
         }
 
-        public static bool operator ==(Scene a, Scene b) => ReferenceEquals(a.data, b.data);
-        public static bool operator !=(Scene a, Scene b) => !ReferenceEquals(a.data, b.data);
         public bool Equals(Scene other) => ReferenceEquals(data, other.data);
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => handle;
@@ -50,7 +44,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        private static readonly List<string> buildOrder = new List<string>();
         private static readonly List<SceneData> scenes = new List<SceneData>();
         private static readonly Queue<Action> queued = new Queue<Action>();
         private static SceneData active;
@@ -61,47 +54,17 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         // Stand-in API: the builder that creates a scene's objects when the scene named sceneName loads.
         public static void Register(string sceneName, Action build)
         {
-            if (!builders.ContainsKey(sceneName)) buildOrder.Add(sceneName);
             builders[sceneName] = build;
         }
 
         public static int sceneCount => scenes.Count;
-        public static int sceneCountInBuildSettings => buildOrder.Count;
         public static Scene GetSceneAt(int index) => new Scene(scenes[index]);
         public static Scene GetActiveScene() => new Scene(ActiveData);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.data == null || !scene.data.loaded) return false;
-            Scene old = GetActiveScene();
-            active = scene.data;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (SceneData s in scenes) if (s.name == name) return new Scene(s);
-            return default(Scene);
-        }
-        public static Scene GetSceneByBuildIndex(int index)
-        {
-            foreach (SceneData s in scenes) if (s.buildIndex == index) return new Scene(s);
-            return default(Scene);
-        }
 
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static void LoadScene(int buildIndex) => LoadSceneAsync(buildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int buildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            if (buildIndex < 0 || buildIndex >= buildOrder.Count) { Debug.LogError("Scene with build index " + buildIndex + " couldn't be loaded"); return null; }
-            return LoadSceneAsync(buildOrder[buildIndex], mode);
-        }
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!builders.ContainsKey(sceneName))
@@ -121,7 +84,7 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (SceneData s in scenes.ToArray()) UnloadNow(s);
             }
-            SceneData scene = new SceneData { name = sceneName, buildIndex = buildOrder.IndexOf(sceneName) };
+            SceneData scene = new SceneData { name = sceneName };
             loading = scene;
             try { builders[sceneName](); }
             catch (Exception ex) { Engine.Report(ex, "the builder of scene " + sceneName); }
@@ -143,12 +106,6 @@ namespace UnityEngine.SceneManagement
             Debug.LogError("Scene to unload is invalid");
             return null;
         }
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (scene.data == null || !scenes.Contains(scene.data)) { Debug.LogError("Scene to unload is invalid"); return null; }
-            return Unload(scene.data);
-        }
-        public static AsyncOperation UnloadSceneAsync(int buildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(buildIndex));
 
         private static readonly List<(SceneData, AsyncOperation)> pendingUnloads = new List<(SceneData, AsyncOperation)>();
         private static AsyncOperation Unload(SceneData s)
@@ -215,7 +172,6 @@ namespace UnityEngine.SceneManagement
         internal static void ResetAll()
         {
             builders.Clear();
-            buildOrder.Clear();
             scenes.Clear();
             queued.Clear();
             pendingUnloads.Clear();
@@ -226,7 +182,6 @@ namespace UnityEngine.SceneManagement
             PrefabStage.roots.Clear();
             sceneLoaded = null;
             sceneUnloaded = null;
-            activeSceneChanged = null;
         }
     }
 }
