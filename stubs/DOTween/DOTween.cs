@@ -192,20 +192,6 @@ namespace DG.Tweening
             return sequence;
         }
 
-        // The tweens being played (not those nested in a sequence), for tests.
-        public static int TotalPlayingTweens()
-        {
-            int count = 0;
-            foreach (Tween tween in running)
-            {
-                if (tween.playing && !tween.killed)
-                {
-                    count++;
-                }
-            }
-            return count;
-        }
-
         // Kills every tween (without completing them); the number killed.
         public static int KillAll()
         {

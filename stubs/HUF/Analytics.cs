@@ -59,9 +59,6 @@ namespace HUF.Analytics.API
 
         private static bool? consent;
 
-        // The consent last given (null before any).
-        public static bool? GetConsent() { return consent; }
-
         public static void SetConsent(bool value) { consent = value; }
 
         internal static void ResetState() { consent = null; }

@@ -12,23 +12,6 @@ namespace HUF.Utils
     // A MonoBehaviour with one instance: the one in the scene, or one made on a new GameObject when asked for.
     public abstract class HSingleton<T> : MonoBehaviour where T : HSingleton<T>
     {
-        private static T instance;
-
-        public static T Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = UnityEngine.Object.FindObjectOfType<T>();
-                }
-                if (instance == null)
-                {
-                    instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                }
-                return instance;
-            }
-        }
     }
 
     public static class Mathf
@@ -54,11 +37,6 @@ namespace HUF.Utils
 
     public static class Debug
     {
-        public static void Log(object message) { UnityEngine.Debug.Log(message); }
-
-        public static void LogWarning(object message) { UnityEngine.Debug.LogWarning(message); }
-
-        public static void LogError(object message) { UnityEngine.Debug.LogError(message); }
     }
 }
 

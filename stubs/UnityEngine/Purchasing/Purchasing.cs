@@ -25,26 +25,16 @@ namespace UnityEngine.Purchasing
     public enum PurchaseProcessingResult
     {
         Complete,
-        Pending,
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown,
+        UserCancelled = 4,
+        PaymentDeclined = 5,
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown,
     }
 
     public interface IPurchasingModule
@@ -70,8 +60,6 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
 
         void InitiatePurchase(Product product);
-
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreListener
@@ -186,8 +174,6 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        public HashSet<ProductDefinition> products => new HashSet<ProductDefinition>(definitions);
-
         // A product id added again replaces the earlier definition.
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
@@ -252,8 +238,6 @@ namespace UnityEngine.Purchasing
         {
             this.products = products.ToArray();
         }
-
-        public Product[] all => (Product[])products.Clone();
 
         public Product WithID(string id)
         {
@@ -325,19 +309,6 @@ namespace UnityEngine.Purchasing
                         listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     }
                 });
-            }
-
-            public void InitiatePurchase(string productId)
-            {
-                Product product = products.WithID(productId);
-                if (product == null)
-                {
-                    Product unknown = new Product(new ProductDefinition(productId, productId, ProductType.Consumable),
-                        new ProductMetadata(string.Empty, productId, string.Empty, string.Empty, 0m));
-                    StandInBilling.Later(() => listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable));
-                    return;
-                }
-                InitiatePurchase(product);
             }
 
             public T GetExtension<T>() where T : IStoreExtension
