@@ -5,7 +5,6 @@
 // instances that HConfigs holds. Init and fetch complete on a later frame, as the real services do.
 using System;
 using System.Collections.Generic;
-using HUF.Utils.Classes;
 using HUF.Utils.Configs.API;
 using UnityEngine;
 
@@ -39,13 +38,13 @@ namespace HUF.RemoteConfigs.API
         internal static void RegisterService(IRemoteConfigsService remoteService)
         {
             service = remoteService;
-            NextFrame.Call(() => OnInitComplete?.Invoke());
+            Engine.NextFrame(() => OnInitComplete?.Invoke());
         }
 
         public static void Fetch()
         {
             IRemoteConfigsService current = service;
-            NextFrame.Call(() =>
+            Engine.NextFrame(() =>
             {
                 if (current == null)
                 {

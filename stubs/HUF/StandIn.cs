@@ -13,7 +13,6 @@ namespace HUF
             HUF.Analytics.API.HAnalytics.ResetState();
             HUF.AnalyticsFirebase.API.HAnalyticsFirebase.ResetState();
             HUF.Ads.API.HAds.ResetState();
-            HUF.Utils.Classes.NextFrame.Clear();
         }
     }
 }

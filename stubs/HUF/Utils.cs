@@ -1,6 +1,5 @@
 // Stand-in for the HUF framework's utilities: HUF.Utils (HSingleton<T>, Mathf, Debug),
-// HUF.Utils.Extensions (string extensions) and HUF.Utils.Classes (list extensions; NextFrame: runs actions on
-// a later frame, as the HUF services deliver their callbacks).
+// HUF.Utils.Extensions (string extensions) and HUF.Utils.Classes (list extensions).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -63,66 +62,6 @@ namespace HUF.Utils.Classes
                 return default;
             }
             return list[UnityEngine.Random.Range(0, list.Count)];
-        }
-    }
-
-    // Runs actions on a later frame, from a hidden runner object (kept across scene loads).
-    public static class NextFrame
-    {
-        private static readonly List<Action> pending = new List<Action>();
-        private static Runner runner;
-
-        public static void Call(Action action)
-        {
-            if ((object)runner != null && runner == null)
-            {
-                // The runner was destroyed with the world it ran in (an engine reset): its queue goes with it.
-                pending.Clear();
-                runner = null;
-            }
-            pending.Add(action);
-            if (runner == null)
-            {
-                GameObject go = new GameObject("[HUF]");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                runner = go.AddComponent<Runner>();
-            }
-        }
-
-        internal static void Clear()
-        {
-            pending.Clear();
-        }
-
-        private static void RunPending()
-        {
-            if (pending.Count == 0)
-            {
-                return;
-            }
-            // Actions queued while these run wait for the next frame.
-            List<Action> now = new List<Action>(pending);
-            pending.Clear();
-            foreach (Action action in now)
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    // As in Unity: a failing callback is logged and the others still run.
-                    UnityEngine.Debug.LogError(e.ToString());
-                }
-            }
-        }
-
-        private sealed class Runner : MonoBehaviour
-        {
-            private void Update()
-            {
-                RunPending();
-            }
         }
     }
 }

@@ -48,6 +48,7 @@ namespace UnityEngine
                 Time.BeginFrame(Step);
                 Input.BeginFrame();
                 Invoker.Run();
+                RunNextFrameActions();
                 Behaviour[] snapshot = live.ToArray();
                 foreach (Behaviour b in snapshot) StartIfNeeded(b);
                 foreach (Behaviour b in snapshot)
@@ -71,6 +72,25 @@ namespace UnityEngine
                 Input.EndFrame();
             }
             finally { inFrame = false; }
+        }
+
+        // Runs an action at the start of the next frame (the stand-ins' answers that come later, as a real service's would).
+        public static void NextFrame(Action action)
+        {
+            nextFrameActions.Add(action);
+        }
+
+        private static readonly List<Action> nextFrameActions = new List<Action>();
+
+        private static void RunNextFrameActions()
+        {
+            Action[] now = nextFrameActions.ToArray();
+            nextFrameActions.Clear();
+            foreach (Action action in now)
+            {
+                try { action(); }
+                catch (Exception ex) { Report(ex, "next frame"); }
+            }
         }
 
         // Runs frames for that many seconds of engine time (unscaled).
@@ -138,6 +158,7 @@ namespace UnityEngine
             pendingDestroys.Clear();
             Coroutines.Clear();
             Invoker.Clear();
+            nextFrameActions.Clear();
             Time.Reset();
             Input.Reset();
             PlayerPrefs.DropCache();

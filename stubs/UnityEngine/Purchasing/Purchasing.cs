@@ -80,12 +80,11 @@ namespace UnityEngine.Purchasing
 
         private static readonly Dictionary<string, KeyValuePair<decimal, string>> prices = new Dictionary<string, KeyValuePair<decimal, string>>();
 
-        // Back to the start state (for tests): purchases fail again, no price table, no answer pending.
+        // Back to the start state (for tests): purchases fail again, no price table.
         public static void Reset()
         {
             PayNextPurchases = false;
             prices.Clear();
-            pending.Clear();
         }
 
         // A price for a product id, used in the metadata of stores initialized afterwards.
@@ -103,51 +102,6 @@ namespace UnityEngine.Purchasing
             string amount = price.Key.ToString("0.00", CultureInfo.InvariantCulture);
             string text = price.Value == "USD" ? "$" + amount : price.Value == "EUR" ? amount + " €" : (amount + " " + price.Value).Trim();
             return new ProductMetadata(text, definition.id, string.Empty, price.Value, price.Key);
-        }
-
-        // Runs actions on a later frame, from a hidden runner object (kept across scene loads).
-        internal static void Later(Action action)
-        {
-            if ((object)runner != null && runner == null)
-            {
-                // The runner was destroyed with the world it ran in (an engine reset): its queue goes with it.
-                pending.Clear();
-                runner = null;
-            }
-            pending.Add(action);
-            if (runner == null)
-            {
-                GameObject go = new GameObject("[UnityPurchasing]");
-                Object.DontDestroyOnLoad(go);
-                runner = go.AddComponent<Runner>();
-            }
-        }
-
-        private static readonly List<Action> pending = new List<Action>();
-        private static Runner runner;
-
-        private sealed class Runner : MonoBehaviour
-        {
-            private void Update()
-            {
-                if (pending.Count == 0)
-                {
-                    return;
-                }
-                List<Action> now = new List<Action>(pending);
-                pending.Clear();
-                foreach (Action action in now)
-                {
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogError(e.ToString());
-                    }
-                }
-            }
         }
     }
 
@@ -276,7 +230,7 @@ namespace UnityEngine.Purchasing
                 products.Add(new Product(definition, StandInBilling.MetadataFor(definition)));
             }
             var store = new StandInStore(listener, new ProductCollection(products));
-            StandInBilling.Later(() => listener.OnInitialized(store, store));
+            Engine.NextFrame(() => listener.OnInitialized(store, store));
         }
 
         private sealed class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
@@ -298,7 +252,7 @@ namespace UnityEngine.Purchasing
                     return;
                 }
                 bool pays = StandInBilling.PayNextPurchases;
-                StandInBilling.Later(() =>
+                Engine.NextFrame(() =>
                 {
                     if (pays)
                     {
@@ -319,7 +273,7 @@ namespace UnityEngine.Purchasing
             // Nothing was ever paid to a store, so there is nothing to restore.
             public void RestoreTransactions(Action<bool> callback)
             {
-                StandInBilling.Later(() => callback?.Invoke(true));
+                Engine.NextFrame(() => callback?.Invoke(true));
             }
         }
     }
