@@ -58,6 +58,22 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void PayingExactlyAllTheCoinsLeavesAPlainZeroThatBuysNothing()
+        {
+            Start();
+            BaseManager.GetInstance().GetBuildingsLevels()[0] = 4;
+            Game.Find<GameController>().AddMoney(100000000);
+
+            string screen = Game.Play("tap ShowBase", "tap BaseShop", "tap BuyBuilding", "wait 2", "tap BaseShop", "show");
+            Assert.Contains("Money \"0\"", screen);
+            Assert.DoesNotMatch("BuyBuilding(#\\d)? \\[tap\\]", screen);
+            Game.Play("tap BuyBuilding", "wait 2");
+
+            Assert.Equal("0", GameController.GetInstance().GetMoney().ToString());
+            Assert.Equal(0, BaseManager.GetInstance().GetBuildingsLevels()[1]);
+        }
+
+        [Fact]
         public void SettingsAreKeptAfterARestartAndTheAboutLinksOpen()
         {
             Start();

@@ -100,6 +100,20 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void OpeningThePopupAgainLeavesTheMissionsAmountsAndSkipPrices()
+        {
+            MissionsManager.Mission halfway = Mission(Task.TapXTimes, 7800);
+            halfway.currentAmount = 1580;
+            ReachMissions(halfway, Mission(Task.OpenXBoxesGift, 1), Mission(Task.MergeXSushis, 10));
+
+            string first = Game.Play("tap Missions", "wait 1", "show");
+            string again = Game.Play("tap CloseMissions", "wait 1", "tap Missions", "wait 1", "show");
+
+            Assert.Contains("\"1.58 k/7.80 k\"", Row(again, 1));
+            Assert.Equal(Row(first, 1), Row(again, 1));
+        }
+
+        [Fact]
         public void DiscoveringATierCompletesTheDiscoverMissionsOfThatTierAndBelowOnly()
         {
             ReachMissions(Mission(Task.DiscoverSushiTier, 1, 3), Mission(Task.DiscoverSushiTier, 1, 4), Mission(Task.DiscoverSushiTier, 1, 5));

@@ -130,6 +130,24 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void DoublingTheAwayCoinsWithAnAdConsumesTheHappyHourSecondsSpentAway()
+        {
+            Game.Start();
+            Game.Play("wait 1");
+            PlayFirstMerge();
+            TutorialManager.GetInstance().MarkTutorialsFinished();
+            HappyHourManager.GetInstance().AddSeconds(240);
+            Game.Play("wait 1", "pause");
+            MoveLeavingTimeBack(1000);
+            PlayerPrefs.SetInt("happy_hour_saved_time", PlayerPrefs.GetInt("happy_hour_saved_time") - 1000);
+
+            Game.Play("resume", "wait 1", "tap WatchAd", "wait 2", "tap CloseAd", "wait 1", "tap Claim", "wait 1");
+
+            Assert.True(OfflineTimer.IsTimeConsumed());
+            Assert.Equal(0, HappyHourManager.GetInstance().GetUnconsumedSeconds());
+        }
+
+        [Fact]
         public void NoOfflineIncomeBeforeTheTutorialIsDone()
         {
             Game.Start();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using TankMerger.Purchases;
@@ -43,6 +44,7 @@ namespace TankMerger.Tests
             Assert.Contains(1, Boxes(ItemBox.Type.FromShop));
             Assert.Contains("Money \"40\"", screen);
             Assert.Contains("Price \"68\"", screen);
+            Assert.Contains("\"coins_decrease_base\":6.0,\"coins_decrease_exponent\":1", File.ReadAllText(HUF.Analytics.API.HAnalytics.LogPath));
             Assert.Empty(Engine.Errors);
         }
 

@@ -237,6 +237,7 @@ namespace TankMerger
                             break;
                         }
                     }
+                    result.Trim();
                 }
             }
             return result;
@@ -290,6 +291,7 @@ namespace TankMerger
 
         private static void ReduceByMagnitudeOrder(ref HInt value, int magnitude)
         {
+            value = new HInt(value);
             value.maxIndex -= magnitude;
             for (int i = 0; i < value.maxIndex; i++)
             {

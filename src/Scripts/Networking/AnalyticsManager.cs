@@ -1207,8 +1207,8 @@ namespace TankMerger
 
             if (eventType == ShopEvent.PurchaseItemChipsClicked)
             {
-                AddParamByName(data, firebaseData, "coins_decrease_base", chipsIncreaseValue);
-                AddParamByName(data, firebaseData, "coins_decrease_exponent", chipsIncreaseValue);
+                AddParamByName(data, firebaseData, "coins_decrease_base", itemPrice);
+                AddParamByName(data, firebaseData, "coins_decrease_exponent", itemPrice);
             }
 
             if (isHardCurrencyEvent)

@@ -161,7 +161,7 @@ namespace TankMerger
                 AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.PurchaseItemChipsClicked,
                                               AnalyticsManager.ShopEventPlace.None,
                                               tier + 1,
-                                              0, 0);
+                                              0, 0, 0);
             }
 
             UpdatePrice();

@@ -113,6 +113,7 @@ namespace TankMerger
         {
             var popupFreeCoins = (PopupFreeCoins) PopupsManager.GetInstance().GetPopup(PopupsManager.Type.FreeCoins);
             popupFreeCoins.onFreeCoinsClaimed += () => OfflineTimer.SetTimeConsumed(true);
+            popupFreeCoins.onFreeCoinsClaimed += HappyHourManager.GetInstance().SetInactiveSecondsConsumed;
         }
 
         public void OnClickButtonUpgradeHC()
