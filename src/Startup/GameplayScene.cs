@@ -326,7 +326,7 @@ namespace TankMerger.Startup
             shopNewLabel.SetActive(false);
             Kit.Set(hud, "buttonShopNewLabel", shopNewLabel);
 
-            TrashBin trash = Kit.Add<TrashBin>("TrashBin", root, -400, -800, 200, 200);
+            TrashBin trash = Kit.Picture("TrashBin", root, Kit.Art("trash"), -400, -800, 200, 200).gameObject.AddComponent<TrashBin>();
             trash.dropArea = trash.GetComponent<RectTransform>();
             trash.objectHighlight = Kit.Picture("TrashHighlight", trash.transform, Kit.Art("trash_open")).gameObject;
             trash.objectHighlight.SetActive(false);
@@ -564,7 +564,7 @@ namespace TankMerger.Startup
             float distance = float.MaxValue;
             foreach (Transform candidate in Object.FindObjectsOfType<Transform>())
             {
-                bool tappable = candidate.GetComponent<Slotable>() != null || candidate.GetComponent<Button>() != null;
+                bool tappable = candidate.GetComponent<Slotable>() != null || candidate.GetComponent<Button>() != null || candidate.GetComponent<TrashBin>() != null;
                 if (tappable && Vector3.Distance(candidate.position, position) < distance)
                 {
                     distance = Vector3.Distance(candidate.position, position);

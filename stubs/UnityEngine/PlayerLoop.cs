@@ -297,9 +297,11 @@ namespace UnityEngine
             return go.name;
         }
 
-        // A drop target that is hidden until the drag starts (the trash bin): found by its name among inactive objects.
+        // A drop target that is hidden until the drag starts (the trash bin): found by its name among inactive objects,
+        // where nothing shown has that handle.
         private static GameObject FindHidden(string name)
         {
+            foreach (Node n in Flatten(BuildScreen())) if (n.handle.Replace(' ', '_') == name.Replace(' ', '_')) return null;
             foreach (SceneManagement.SceneData s in SceneManagement.SceneManager.AllScenes())
                 foreach (GameObject root in s.roots.ToArray())
                     foreach (Transform t in root.GetComponentsInChildren<Transform>(true))

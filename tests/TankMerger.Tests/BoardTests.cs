@@ -107,6 +107,40 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void ADragOntoTheFirstFreeSlotMovesTheTankThereBesideTheHiddenSpareSlots()
+        {
+            StartAfterTutorial();
+            Tank(1);
+            MergeItem moved = Tank(2);
+            Slot first = SlotsManager.GetInstance().GetSlots()[0];
+            first.ClearItem();
+
+            Game.Play("drag " + PlayerLoop.HandleOf(moved.gameObject) + " Slot(Clone)", "wait 1");
+
+            Assert.Equal(moved, first.GetMergeItem());
+            Assert.Equal("0", GameController.GetInstance().GetMoney().ToString());
+        }
+
+        [Fact]
+        public void OnAFullBoardWithNoMergeTheHintShowsTheTrashBinAndFollowingItSellsTheHighestTank()
+        {
+            StartAfterTutorial();
+            PlayerPrefs.SetInt("ufo_tutorial_finished", 1);
+            BossManager.GetInstance().LoadSaveData(new BossManager.SaveData { lastBeatenBoss = 3 });
+            GameController.GetInstance().SetLevel(9);
+            for (int tier = 0; tier < 16; tier++) Tank(tier);
+
+            string screen = Game.Play("wait 4", "show");
+            string highest = PlayerLoop.HandleOf(SlotsManager.GetInstance().GetHighestItem().gameObject);
+            Assert.Contains("Hint: drag " + highest + " onto TrashBin", screen);
+            Assert.Contains("TrashBin sprite=trash", screen);
+            Game.Play("drag " + highest + " TrashBin", "wait 1");
+
+            Assert.Equal(15, SlotsManager.GetInstance().GetItemsNum());
+            Assert.Equal(14, SlotsManager.GetInstance().GetHighestItem().GetTier());
+        }
+
+        [Fact]
         public void EachShotPaysTheTiersCoinsPerSecondTimesTheMultipliers()
         {
             StartAfterTutorial(income: true);
