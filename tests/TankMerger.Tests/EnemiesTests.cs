@@ -128,5 +128,19 @@ namespace TankMerger.Tests
             Assert.Contains("BossTime \"20.0 sec\"", again);
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void ANewBossFightWhileTheWonFightsMusicFadesOutStopsThatMusic()
+        {
+            Start(enemies: false, tanks: 4, tier: 8);
+            AudioManager audio = Game.Find<AudioManager>();
+            Until("BossName");
+            Assert.True(audio.musicOfBossFight01.isPlaying);
+            Until("FightBoss [tap]");
+            Game.Play("tap FightBoss", "wait 10");
+            Assert.True(audio.musicOfBossFight02.isPlaying);
+            Assert.False(audio.musicOfBossFight01.isPlaying);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

@@ -86,6 +86,7 @@ namespace TankMerger
 
         private IEnumerator currentFadeOut;
         private IEnumerator currentFadeIn;
+        private AudioSource currentFadeOutMusic;
 
         void Awake()
         {
@@ -232,6 +233,7 @@ namespace TankMerger
         {
             yield return new WaitForSeconds(switchingBackgroundMusicDelay);
             
+            currentFadeOutMusic = backgroundMusic;
             currentFadeOut = FadeOut(backgroundMusic, fadeOutDuration);
             currentFadeIn = FadeIn(newBackgroundMusic, fadeInDuration, fadeInDuration);
             
@@ -245,6 +247,7 @@ namespace TankMerger
             if (currentFadeOut != null)
             {
                 StopCoroutine(currentFadeOut);
+                currentFadeOutMusic.Stop();
             }
 
             if (currentFadeIn != null)
