@@ -87,6 +87,7 @@ namespace TankMerger
         private IEnumerator currentFadeOut;
         private IEnumerator currentFadeIn;
         private AudioSource currentFadeOutMusic;
+        private IEnumerator currentSwitching;
 
         void Awake()
         {
@@ -224,8 +225,9 @@ namespace TankMerger
         {
             StopOngoingBackgroundMusicSwitching();
             
-            StartCoroutine(SwitchingBackgroundMusicCoroutine(newBackgroundMusic, fadeInDuration, fadeOutDuration,
-                switchingBackgroundMusicDelay));
+            currentSwitching = SwitchingBackgroundMusicCoroutine(newBackgroundMusic, fadeInDuration, fadeOutDuration,
+                switchingBackgroundMusicDelay);
+            StartCoroutine(currentSwitching);
         }
 
         private IEnumerator SwitchingBackgroundMusicCoroutine(AudioSource newBackgroundMusic, float fadeInDuration,
@@ -244,6 +246,11 @@ namespace TankMerger
 
         private void StopOngoingBackgroundMusicSwitching()
         {
+            if (currentSwitching != null)
+            {
+                StopCoroutine(currentSwitching);
+            }
+
             if (currentFadeOut != null)
             {
                 StopCoroutine(currentFadeOut);
