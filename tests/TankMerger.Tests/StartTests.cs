@@ -20,6 +20,10 @@ namespace TankMerger.Tests
             Assert.Contains("Box(Clone) sprite=regular_box [tap]", screen);
             Assert.Contains("Money \"0\"", screen);
             Assert.Contains("Hint: tap Box(Clone)", screen);
+            Transform planes = Game.Find<BackgroundShadows>().planesShadowsPool.transform;
+            Vector3 planesAt = planes.localPosition;
+            Game.Play("wait 2");
+            Assert.Equal(planesAt, planes.localPosition);
             Assert.Empty(Engine.Errors);
         }
     }

@@ -44,6 +44,7 @@ namespace TankMerger
         {
             List<Transform> children = new List<Transform>();
             children.AddRange(planesShadowsPool.gameObject.GetComponentsInChildren<Transform>());
+            children.Remove(planesShadowsPool.transform);
             for (int i = 0; i < children.Count; i++)
             {
                 if (children[i].gameObject.activeSelf)
