@@ -223,6 +223,8 @@ namespace TankMerger
 
             allChildrenTransforms.AddRange(propsPool.gameObject.GetComponentsInChildren<Transform>());
             allChildrenTransforms.AddRange(terrainPool.gameObject.GetComponentsInChildren<Transform>());
+            allChildrenTransforms.Remove(propsPool.transform);
+            allChildrenTransforms.Remove(terrainPool.transform);
 
             for (int i = 0; i < allChildrenTransforms.Count; i++)
             {
