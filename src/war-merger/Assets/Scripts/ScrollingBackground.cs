@@ -83,7 +83,10 @@ namespace TankMerger
             for (int i = 0; i < 10; i++)
             {
                 Transform imageTrans = SpawnImage(UnityEngine.Random.Range(0, 2) == 0);
-                MoveTransform(imageTrans, Screen.width * 0.07f * i);
+                if (imageTrans != null)
+                {
+                    MoveTransform(imageTrans, Screen.width * 0.07f * i);
+                }
             }
 
             CollectFullImagesList();
