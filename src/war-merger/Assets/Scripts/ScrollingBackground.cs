@@ -40,6 +40,13 @@ namespace TankMerger
             PopupsManager.OnFullScreenPopupHidden += ShowBackgroundElements;
         }
 
+        void OnDestroy()
+        {
+            MergeItem.OnNewMergeItemDiscovered -= SwitchBackgroundTheme;
+            PopupsManager.OnFullScreenPopupShown -= HideBackgroundElements;
+            PopupsManager.OnFullScreenPopupHidden -= ShowBackgroundElements;
+        }
+
         private void HideBackgroundElements()
         {
             foreach (var image in fullImagesList)
