@@ -269,12 +269,13 @@ namespace TankMerger
                 int count = tweens.Count;
                 for (int i = 0; i < count; ++i)
                 {
-                    if (tweens[i].target == transform)
+                    if (tweens[i].target != null)
                     {
                         FinishTween(tweens[i]);
                     }
                 }
             }
+            tweens.Clear();
         }
 
         public void RemoveTween(Tween tween)
