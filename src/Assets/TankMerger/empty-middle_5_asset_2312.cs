@@ -231,7 +231,7 @@ namespace TankMerger
 
             for (int i = 0; i < count; ++i)
             {
-                if (tweens[i].target == transform)
+                if (tweens[i].target == transform && tweens[i].delay > 0)
                 {
                     tweens[i].delay = 0.001f;
                 }
