@@ -22,9 +22,8 @@ namespace TankMerger
         void Update()
         {
             List<Tween> finishedTweens = new List<Tween>();
-            int count = tweens.Count;
 
-            for (int i = 0; i < count; ++i)
+            for (int i = 0; i < tweens.Count; ++i)
             {
                 Tween tween = tweens[i];
 
