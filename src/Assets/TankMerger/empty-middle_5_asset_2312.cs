@@ -73,7 +73,7 @@ namespace TankMerger
                     }
                 }
 
-                float interpPos = tween.timer / tween.lifetime;
+                float interpPos = tween.lifetime > 0 ? tween.timer / tween.lifetime : 1f;
 
                 if (tween.direction < 0)
                 {
