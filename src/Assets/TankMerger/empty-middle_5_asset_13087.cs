@@ -35,6 +35,9 @@ namespace TankMerger
                         int index = kids[j].GetSiblingIndex();
                         kids[j].SetSiblingIndex(kids[j + 1].GetSiblingIndex());
                         kids[j + 1].SetSiblingIndex(index);
+                        RectTransform kid = kids[j];
+                        kids[j] = kids[j + 1];
+                        kids[j + 1] = kid;
                     }
                 }
             }
