@@ -158,12 +158,12 @@ namespace TankMerger
             return (int)diff.TotalSeconds;
         }
 
-        public static int GetEpochTimeMiliseconds()
+        public static long GetEpochTimeMiliseconds()
         {
             DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
             TimeSpan diff = DateTime.UtcNow - time;
-            return (int)diff.TotalMilliseconds;
+            return (long)diff.TotalMilliseconds;
         }
 
         public static string FormatNumber(int num)
