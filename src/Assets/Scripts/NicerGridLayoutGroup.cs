@@ -87,7 +87,7 @@ namespace TankMerger
                 {
                     continue;
                 }
-                float xPos = -(rowCount * (cellSize)) / 2f + x * (cellSize + spacing);
+                float xPos = -(rowCount * (cellSize)) / 2f + x * cellSize;
 
                 if (y % 2 == 0)
                     xPos += cellSize / 2;
