@@ -23,8 +23,8 @@ namespace TankMerger
 
                 if (current.prefsKeyLastTime == prefsKeyLastTime)
                 {
-                    string path = transform.parent.name + "/" + gameObject.name;
-                    string otherPath = current.transform.name + "/" + current.gameObject.name;
+                    string path = (transform.parent != null ? transform.parent.name : "") + "/" + gameObject.name;
+                    string otherPath = (current.transform.parent != null ? current.transform.parent.name : "") + "/" + current.gameObject.name;
                     Debug.LogError("There are at least two CountdownTimers using the same prefs key. (" + path + " and " + otherPath + ")");
                 }
             }
