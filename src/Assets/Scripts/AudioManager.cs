@@ -86,6 +86,8 @@ namespace TankMerger
 
         private IEnumerator currentFadeOut;
         private IEnumerator currentFadeIn;
+        private AudioSource currentFadeOutMusic;
+        private IEnumerator currentSwitching;
 
         void Awake()
         {
@@ -223,8 +225,9 @@ namespace TankMerger
         {
             StopOngoingBackgroundMusicSwitching();
             
-            StartCoroutine(SwitchingBackgroundMusicCoroutine(newBackgroundMusic, fadeInDuration, fadeOutDuration,
-                switchingBackgroundMusicDelay));
+            currentSwitching = SwitchingBackgroundMusicCoroutine(newBackgroundMusic, fadeInDuration, fadeOutDuration,
+                switchingBackgroundMusicDelay);
+            StartCoroutine(currentSwitching);
         }
 
         private IEnumerator SwitchingBackgroundMusicCoroutine(AudioSource newBackgroundMusic, float fadeInDuration,
@@ -232,6 +235,7 @@ namespace TankMerger
         {
             yield return new WaitForSeconds(switchingBackgroundMusicDelay);
             
+            currentFadeOutMusic = backgroundMusic;
             currentFadeOut = FadeOut(backgroundMusic, fadeOutDuration);
             currentFadeIn = FadeIn(newBackgroundMusic, fadeInDuration, fadeInDuration);
             
@@ -242,9 +246,15 @@ namespace TankMerger
 
         private void StopOngoingBackgroundMusicSwitching()
         {
+            if (currentSwitching != null)
+            {
+                StopCoroutine(currentSwitching);
+            }
+
             if (currentFadeOut != null)
             {
                 StopCoroutine(currentFadeOut);
+                currentFadeOutMusic.Stop();
             }
 
             if (currentFadeIn != null)

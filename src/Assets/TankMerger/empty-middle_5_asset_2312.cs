@@ -22,9 +22,8 @@ namespace TankMerger
         void Update()
         {
             List<Tween> finishedTweens = new List<Tween>();
-            int count = tweens.Count;
 
-            for (int i = 0; i < count; ++i)
+            for (int i = 0; i < tweens.Count; ++i)
             {
                 Tween tween = tweens[i];
 
@@ -74,7 +73,7 @@ namespace TankMerger
                     }
                 }
 
-                float interpPos = tween.timer / tween.lifetime;
+                float interpPos = tween.lifetime > 0 ? tween.timer / tween.lifetime : 1f;
 
                 if (tween.direction < 0)
                 {
@@ -231,7 +230,7 @@ namespace TankMerger
 
             for (int i = 0; i < count; ++i)
             {
-                if (tweens[i].target == transform)
+                if (tweens[i].target == transform && tweens[i].delay > 0)
                 {
                     tweens[i].delay = 0.001f;
                 }
@@ -269,12 +268,13 @@ namespace TankMerger
                 int count = tweens.Count;
                 for (int i = 0; i < count; ++i)
                 {
-                    if (tweens[i].target == transform)
+                    if (tweens[i].target != null)
                     {
                         FinishTween(tweens[i]);
                     }
                 }
             }
+            tweens.Clear();
         }
 
         public void RemoveTween(Tween tween)

@@ -40,6 +40,13 @@ namespace TankMerger
             PopupsManager.OnFullScreenPopupHidden += ShowBackgroundElements;
         }
 
+        void OnDestroy()
+        {
+            MergeItem.OnNewMergeItemDiscovered -= SwitchBackgroundTheme;
+            PopupsManager.OnFullScreenPopupShown -= HideBackgroundElements;
+            PopupsManager.OnFullScreenPopupHidden -= ShowBackgroundElements;
+        }
+
         private void HideBackgroundElements()
         {
             foreach (var image in fullImagesList)
@@ -83,7 +90,10 @@ namespace TankMerger
             for (int i = 0; i < 10; i++)
             {
                 Transform imageTrans = SpawnImage(UnityEngine.Random.Range(0, 2) == 0);
-                MoveTransform(imageTrans, Screen.width * 0.07f * i);
+                if (imageTrans != null)
+                {
+                    MoveTransform(imageTrans, Screen.width * 0.07f * i);
+                }
             }
 
             CollectFullImagesList();
@@ -223,6 +233,8 @@ namespace TankMerger
 
             allChildrenTransforms.AddRange(propsPool.gameObject.GetComponentsInChildren<Transform>());
             allChildrenTransforms.AddRange(terrainPool.gameObject.GetComponentsInChildren<Transform>());
+            allChildrenTransforms.Remove(propsPool.transform);
+            allChildrenTransforms.Remove(terrainPool.transform);
 
             for (int i = 0; i < allChildrenTransforms.Count; i++)
             {
