@@ -148,7 +148,7 @@ namespace TankMerger
 
 
             UpdateProgressImages();
-            float a = clickProgress * 10;
+            float a = clickProgress * clicksRequired;
             imageClickCounter.fillAmount = a - Mathf.Floor(a);
 
             int clickCount = (int)(clicksRequired * clickProgress);
@@ -199,8 +199,8 @@ namespace TankMerger
 
             clickProgress += isGeneratingBoxesWithAFlick ? 1 : (1f / clicksRequired);
 
-            float temp = clickProgress * 10;
-            clickProgress -= (temp - Mathf.Floor(temp)) / 10;
+            float temp = clickProgress * clicksRequired;
+            clickProgress -= (temp - Mathf.Floor(temp)) / clicksRequired;
 
             if (tapDelayTimer <= 0)
             {

@@ -67,6 +67,7 @@ namespace TankMerger.Startup
             BuildMissions(hudRoot);
             BuildBoss(canvas, hudRoot, table);
             BuildUfo(hudRoot, managers, generator);
+            dynamicContainer.SetAsLastSibling();
             BuildTutorial(canvas);
 
             Transform popupsRoot = Kit.Node("Popups", canvas, 0, 0, 1080, 1920).transform;

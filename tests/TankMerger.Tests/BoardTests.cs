@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -51,8 +53,12 @@ namespace TankMerger.Tests
         [Fact]
         public void TheGeneratorDropsAFallingBoxAfterItsTapsOrOneTapAndTappingAnywhereCounts()
         {
+            string remoteConfig = Path.GetTempFileName();
+            File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapsToGenerateBox\": 20}}");
+            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
             StartAfterTutorial();
-            for (int i = 0; i < 9; i++) Game.Play(i % 2 == 0 ? "tap Generate" : "tap TapAnywhere");
+            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+            for (int i = 0; i < 19; i++) Game.Play(i % 2 == 0 ? "tap Generate" : "tap TapAnywhere");
             Assert.Equal(0, SlotsManager.GetInstance().GetBoxesNum());
             Game.Play("tap Generate");
             ItemBox box = SlotsManager.GetInstance().GetFirstBox();
@@ -85,6 +91,25 @@ namespace TankMerger.Tests
             Drag(two, box);
             Assert.Equal(two, free.GetMergeItem());
             Assert.Equal(box, box.GetComponentInParent<Slot>().GetItemBox());
+            Assert.Empty(Engine.Errors);
+            // the dragged tank is drawn over the board, the HUD and the boss
+            Transform dragged = SlotsManager.GetInstance().GetDynamicContainer();
+            Assert.True(dragged.GetSiblingIndex() > GameController.GetInstance().hud.trashBin.transform.parent.GetSiblingIndex());
+            Assert.True(dragged.GetSiblingIndex() > BossManager.GetInstance().transform.GetSiblingIndex());
+        }
+
+        [Fact]
+        public void ATankSetBackInItsSlotOrOverAnotherLeavesEachSlotItsLastTank()
+        {
+            StartAfterTutorial();
+            MergeItem one = Tank(1), two = Tank(2);
+            Slot oneSlot = one.GetComponentInParent<Slot>();
+            oneSlot.SetItem(one);
+            Assert.Equal(one, oneSlot.GetMergeItem());
+
+            oneSlot.SetItem(two);
+            Drag(one, SlotsManager.GetInstance().GetFreeSlot());
+            Assert.Equal(two, oneSlot.GetMergeItem());
             Assert.Empty(Engine.Errors);
         }
 
@@ -119,6 +144,8 @@ namespace TankMerger.Tests
 
             Assert.Equal(moved, first.GetMergeItem());
             Assert.Equal("0", GameController.GetInstance().GetMoney().ToString());
+            while (SlotsManager.GetInstance().GetFreeSlot() != null) Tank(1);
+            Assert.Null(SlotsManager.GetInstance().GetFreeSlot(false));
         }
 
         [Fact]
@@ -208,7 +235,7 @@ namespace TankMerger.Tests
         }
 
         [Fact]
-        public void TheTutorialHoldsBackTheGeneratorTheTrashAndBoxesOutsideTheirStepsAndResumesAfterARelaunch()
+        public void TheTutorialHoldsBackTheGeneratorTheTrashBoxesAndCoinsBagsOutsideTheirStepsAndResumesAfterARelaunch()
         {
             Game.Start();
             Assert.Contains("Finish the tutorial first", Game.Play("wait 1", "tap Generate", "show"));
@@ -228,6 +255,12 @@ namespace TankMerger.Tests
             Assert.Equal(OpenShop, TutorialManager.GetInstance().GetCurrentStep());
             Game.Play("tap " + PlayerLoop.HandleOf(box.gameObject));
             Assert.Equal(1, SlotsManager.GetInstance().GetBoxesNum());
+
+            CoinsBagManager.GetInstance().SpawnCoinsBag(SlotsManager.GetInstance().GetFreeSlot());
+            string screen = Game.Play("tap OK", "tap CoinsBag(Clone)", "show");
+            Assert.Contains("Finish the tutorial first", screen);
+            Assert.DoesNotContain("BagCoinsPopup", screen);
+            Assert.Equal(1, SlotsManager.GetInstance().GetCoinBagsNumber());
         }
     }
 }

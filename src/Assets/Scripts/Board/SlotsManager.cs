@@ -144,7 +144,7 @@ namespace TankMerger
             {
                 for (int i = 0; i < slots.Length; i++)
                 {
-                    if (slots[i].IsFree())
+                    if (slots[i].IsFree() && slots[i].gameObject.activeSelf)
                     {
                         return slots[i];
                     }
@@ -420,6 +420,11 @@ namespace TankMerger
         {
             for (int i = 0; i < slots.Length; i++)
             {
+                if (!slots[i].gameObject.activeSelf)
+                {
+                    continue;
+                }
+
                 MergeItem mergeItem1 = slots[i].GetMergeItem();
                 if (mergeItem1 == null)
                 {

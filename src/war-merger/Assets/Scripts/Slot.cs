@@ -24,11 +24,17 @@ namespace TankMerger
 
         public void SetItem(Slotable newItem)
         {
+            if (item != null && item != newItem)
+            {
+                item.SetParentSlot(null);
+            }
+
             item = newItem;
 
             if (item != null)
             {
                 item.FreeFromParentSlot();
+                item = newItem;
                 
                 item.transform.SetParent(itemContainer);
                 item.transform.localScale = Vector3.one;

@@ -17,6 +17,7 @@ namespace TankMerger {
         public void OnPointerClick(PointerEventData pointerEventData) {
             if(!TutorialManager.GetInstance().IsTutorialCompleted()) {
                 PopupsManager.GetInstance().ShowPopup(PopupsManager.Type.FinishTutorial);
+                return;
             }
 
             AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiCollectPurse);
