@@ -99,6 +99,7 @@ namespace TankMerger
             EnableAllChildImages(openBoxTip.GetComponentsInChildren<Image>(), enabled);
             EnableAllChildImages(mergeSameTiersTip.GetComponentsInChildren<Image>(), enabled);
             EnableAllChildImages(openShopTip.GetComponentsInChildren<Image>(), enabled);
+            EnableAllChildImages(ufoTip.GetComponentsInChildren<Image>(), enabled);
             EnableAllChildImages(missionsTip.GetComponentsInChildren<Image>(), enabled);
         }
 

@@ -94,7 +94,7 @@ namespace TankMerger
                     clickProgress = 0;
                 }
 
-                if (isTutorialCompleted || isTutorialGeneratingBoxes && !isGeneratingBoxesWithAFlick)
+                if ((isTutorialCompleted || isTutorialGeneratingBoxes) && !isGeneratingBoxesWithAFlick)
                 {
                     clickProgress += Time.deltaTime * counterIncrementSpeed * autoIncrementSpeedMultiplier / clicksRequired;
                 }

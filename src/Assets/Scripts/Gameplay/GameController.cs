@@ -128,6 +128,7 @@ namespace TankMerger
         void OnDestroy()
         {
             ClearDelayedIncomes();
+            MergeItem.OnNewMergeItemDiscovered -= ProcessNewMergeItemDiscovered;
         }
     
         void OnApplicationQuit()

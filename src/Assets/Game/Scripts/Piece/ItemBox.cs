@@ -72,8 +72,7 @@ namespace TankMerger {
             if(type == Type.Mystery || type == Type.Gift) {
                 PopupsManager.GetInstance().ShowGiftBoxOpenedPopup(mergeItem , type);
                 AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiGiftReward);
-            }
-            if(type == Type.Golden) {
+            } else if(type == Type.Golden) {
                 PopupsManager.GetInstance().ShowPopupLevelUpSushiFromShop(this , slot);
                 AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiGiftReward);
             } else {
