@@ -214,8 +214,9 @@ namespace TankMerger.Tests
             Assert.DoesNotContain("subtask_1", discard[0]);
             Assert.Equal("item_discarded {\"st1\":\"discard\",\"axgroup\":\"NoExperiment.Default\"} [firebase]", discard[1]);
             string[] unlocks = LogLines("item_unlocked_window_open");
-            Assert.EndsWith("[firebase,hbi,apps_flyer]", unlocks[0]);
-            Assert.EndsWith("[firebase,hbi]", unlocks[2]);
+            Assert.EndsWith("[hbi,apps_flyer]", unlocks[0]);
+            Assert.Equal("item_unlocked_window_open {\"axgroup\":\"NoExperiment.Default\",\"st1\":\"merge\"} [firebase]", unlocks[1]);
+            Assert.EndsWith("[hbi]", unlocks[2]);
             Assert.Contains("\"subtask_1\":false", LogLines("level_up")[0]);
         }
     }

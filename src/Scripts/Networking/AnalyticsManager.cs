@@ -1226,6 +1226,7 @@ namespace TankMerger
 
             string additionalParameter = provideStatus ? GetCurrentAdNetworkName() : null;
             FillSt1St2St3(data, Shop, eventPlaceName, additionalParameter);
+            FillSt1St2St3(firebaseData, Shop, eventPlaceName, additionalParameter);
 
             HAnalytics.LogEvent(data, "hbi");
             if (logFirebase)
@@ -1285,8 +1286,12 @@ namespace TankMerger
             AddCommonParams(data);
             GetFilteredCommonParamsForFirebase(firebaseData);
             firebaseData.ST1("merge");
-            HAnalytics.LogEvent(data, analyticsCollectors);
-            HAnalytics.LogEvent(firebaseData, analyticsCollectors);
+            string[] otherCollectors = Array.FindAll(analyticsCollectors, service => service != "firebase");
+            if (otherCollectors.Length > 0)
+            {
+                HAnalytics.LogEvent(data, otherCollectors);
+            }
+            HAnalytics.LogEvent(firebaseData, "firebase");
 
             LogTutorialMergeEvent(eventType);
         }
