@@ -62,7 +62,7 @@ namespace TankMerger
                     Debug.LogError("Canon and body images have different sizes! " + desc.name);
                 }
 
-                for (int j = 0; j < pixelsBody.Length; j++)   
+                for (int j = 0; j < pixelsBody.Length && j < pixelsCanon.Length; j++)   
                 {
                     // If canon pixel is transparent, it shows body pixel, but if it has value, it is mixed with body.
                     if (pixelsCanon[j].a != 0)
