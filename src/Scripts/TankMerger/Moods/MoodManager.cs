@@ -62,6 +62,12 @@ namespace TankMerger
 			BossManager.OnBossFightFinished += EndRainThemeAfterBossFight;
 		}
 
+		private void OnDestroy()
+		{
+			BossManager.OnBossFightStarted -= TriggerRainThemeDuringBossFight;
+			BossManager.OnBossFightFinished -= EndRainThemeAfterBossFight;
+		}
+
 		private void TriggerRainThemeDuringBossFight()
 		{
 			this.bossFightCounter++;
@@ -80,6 +86,8 @@ namespace TankMerger
 		private IEnumerator FinishRainingAfterBossFightAfterDelay()
 		{
 			yield return rainAfterBossFightDelay;
+			if (!this.rainDuringBossFight)
+				yield break;
 			DisableRainTheme();
 			ScheduleNextRainTheme();
 			this.rainDuringBossFight = false;
@@ -113,7 +121,7 @@ namespace TankMerger
 					ScheduleRainThemeEnd();
 				}
 				// If theme duration elapsed
-				else if (this.rainDurationTimer.GetSecondsLeft() == 0)
+				else if (this.gradient.enabled && this.rainDurationTimer.GetSecondsLeft() == 0)
 				{
 					DisableRainTheme();
 					ScheduleNextRainTheme();
