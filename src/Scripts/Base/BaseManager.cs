@@ -215,7 +215,7 @@ namespace TankMerger
 
 		public int GetMaxShopTier()
 		{
-			int radioStationLevel = buildingsLevels[3];
+			int radioStationLevel = buildingsLevels[(int)BuildingType.RadioStation];
 			int perk = EconomyManager.GetInstance().GetMaxShopTier(radioStationLevel);
 			return perk;
 		}
