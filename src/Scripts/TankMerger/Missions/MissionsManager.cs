@@ -466,11 +466,11 @@ namespace TankMerger
 			int maxItemTier = EconomyManager.GetInstance().GetMaxItemTier();
 			if (maxTier > maxItemTier * 0.66)
 			{
-				this.currentRarity = CustomerRarity.Rare;
+				this.currentRarity = CustomerRarity.Legendary;
 			}
 			else if (maxTier > maxItemTier * 0.33)
 			{
-				this.currentRarity = CustomerRarity.Legendary;
+				this.currentRarity = CustomerRarity.Rare;
 			}
 
 			// Choose a customer
