@@ -30,6 +30,7 @@ namespace TankMerger
         public HInt(int value)
         {
             isPositive = value >= 0;
+            value = Math.Abs(value);
             maxIndex = CalculateMaxIndex((ulong)value);
 
             values = new short[maxIndex];
@@ -105,7 +106,8 @@ namespace TankMerger
             unchecked
             {
                 int result = isPositive.GetHashCode();
-                result = (result * 397) ^ (values != null ? values.GetHashCode() : 0);
+                for (int i = 0; i < maxIndex; i++)
+                    result = (result * 397) ^ values[i];
                 result = (result * 397) ^ maxIndex;
                 return result;
             }
@@ -335,7 +337,7 @@ namespace TankMerger
                     result += values[i];
                 }
             }
-            return result;
+            return isPositive ? result : -result;
         }
 
         public override string ToString()
@@ -356,7 +358,9 @@ namespace TankMerger
                 Debug.LogError("Trying to convert an empty string to a number, are we?");
                 return;
             }
-            isPositive = true;
+            isPositive = value[0] != '-';
+            if (!isPositive)
+                value = value.Substring(1);
             maxIndex = (int)(Math.Ceiling((double)value.Length / MaxDigits) + 0.5);
             values = new short[maxIndex];
             int j = 0;
@@ -374,6 +378,7 @@ namespace TankMerger
                 {
                     Debug.Log("FormatException for string " + digits);
                     Debug.LogError(e);
+                    throw;
                 }
                 j++;
                 if (j >= maxIndex)
