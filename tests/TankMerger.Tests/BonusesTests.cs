@@ -212,6 +212,22 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void CoinsBagAndFreeCoinsPayOnceForTwoClaimTapsAndGemsCostWhatTheButtonShows()
+        {
+            StartAtTier(4, "{\"MergeEconomyConfig\": {\"secondsBetweenAppearancesOfCoinBags\": 20, \"coinBagHcUpgradeCost\": 3}}");
+            Game.Play("wait 20", "tap CoinsBag(Clone)");
+            HInt before = GameController.GetInstance().GetMoney();
+            Game.Play("tap Claim", "tap Claim", "wait 1");
+            Assert.InRange((GameController.GetInstance().GetMoney() - before).ToFloat(), 3900f, 4200f);
+
+            Assert.Contains("Price \"3\"", Game.Play("wait 20", "tap CoinsBag(Clone)", "show"));
+            Assert.Contains("HardCurrency \"0\"", Game.Play("tap BuyForHC", "wait 1.5", "show"));
+            before = GameController.GetInstance().GetMoney();
+            Game.Play("tap Claim", "tap Claim", "wait 1");
+            Assert.InRange((GameController.GetInstance().GetMoney() - before).ToFloat(), 39000f, 39300f);
+        }
+
+        [Fact]
         public void InterstitialComesWhenTheLastBonusTimerEnds()
         {
             StartAtTier(4);

@@ -40,6 +40,7 @@ namespace TankMerger
         private Animation coinsAnimation;
 
         private HInt money = 0;
+        private bool claimed;
 
 
         private void Awake()
@@ -59,6 +60,7 @@ namespace TankMerger
 
             AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiPopup);
             money = CoinsBagManager.GetBaseBonusValue();
+            claimed = false;
 
             if (textCoins != null)
                 textCoins.text = "+" + money.Repr();
@@ -97,6 +99,9 @@ namespace TankMerger
 
         public void OnClickClaim()
         {
+            if (claimed)
+                return;
+            claimed = true;
             StartCoroutine(FinalizeBonusMoney());
             coinsAnimation[animationClipName].speed = 1f;
             AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiCoinsReward);
@@ -123,7 +128,7 @@ namespace TankMerger
 
         public void OnClickButtonUpgradeHC()
         {
-            int price = EconomyManager.GetInstance().GetHardCurrencyPassiveMoneyUpgradeCost();
+            int price = (int)EconomyManager.GetInstance().GetCoinBagHcUpgradeCost();
             HInt newBonus = money * EconomyManager.GetInstance().GetCoinsBagHardCurrencyMultiplier();
 
             if (GameController.GetInstance().SpendMoneyHard((ulong)price))

@@ -24,6 +24,7 @@ namespace TankMerger
         private HInt targetMoney;
         private HInt money = 0;
         private Animation coinsAnimation;
+        private bool claimed;
 
         private void Awake()
         {
@@ -33,6 +34,7 @@ namespace TankMerger
         private void OnEnable()
         {
             base.OnEnable();
+            claimed = false;
             StartCoroutine(BumpMoneyCounter());
             ResetCoinsAnimation();
         }
@@ -85,6 +87,9 @@ namespace TankMerger
 
         public void OnClickClaim()
         {
+            if (claimed)
+                return;
+            claimed = true;
             StartCoroutine(FinalizeBonusMoney());
             coinsAnimation[animationClipName].speed = 1f;
             AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiCoinsReward);
