@@ -27,7 +27,7 @@ namespace TankMerger
         void Update()
         {
             var offlineAdAvailable = AdManager.GetInstance().IsWelcomeBackAdAvailable();
-            buttonWatchAd.gameObject.SetActive(offlineAdAvailable);
+            buttonWatchAd.gameObject.SetActive(offlineAdAvailable && !moneyAwarded);
             buttonWatchAdInactive.gameObject.SetActive(!offlineAdAvailable);
         }
 
