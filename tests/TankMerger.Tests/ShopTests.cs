@@ -161,6 +161,35 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void WithTheLowestShopTierRaisedTheBonusTanksAreTheTwoAfterTheBestOnSale()
+        {
+            Open(5);
+            foreach (int tier in new[] { 2, 3 })
+            {
+                HUF.Utils.Configs.API.HConfigs.GetConfig<MergeEconomyConfig>().itemTiers[tier].tierInShopUnlocked = 2;
+            }
+            string shop = Game.Play("tap CloseShop", "tap Shop", "show");
+
+            Assert.Equal(new[] { 2, 3, 4, 5 }, Game.Find<PopupShop>().GetActiveItems().Select(item => item.GetTier()));
+            Assert.Matches("\"Armored Car\"\n +Buy#\\d+\n", shop);
+        }
+
+        [Fact]
+        public void TheShopAskedForBeforeItsTutorialStepShowsTheNoticeWithNothingToTapOutside()
+        {
+            Game.Start();
+            Game.Play("wait 1");
+            // As the HUD's Shop button does.
+            PopupsManager.GetInstance().ShowPopup(PopupsManager.Type.Shop);
+            string screen = Game.Play("show");
+
+            Assert.Contains("Finish the tutorial first", screen);
+            Assert.DoesNotContain("OutsidePopup", screen);
+            Game.Play("tap OutsidePopup", "tap OK");
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void TheStoreRefusesAGemsPackAndTheGemsStayAsTheyWere()
         {
             string shop = Open(3, 0, "HardCurrencyShop");

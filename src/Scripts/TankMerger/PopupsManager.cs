@@ -129,7 +129,6 @@ namespace TankMerger
 
 		public void ShowPopup(Popup popup)
 		{
-			EnablePopupClosingElements(popup);
 			if (popup == popups[(int)Type.Shop])
 			{
 				if (!TutorialManager.GetInstance().IsCompletedOrAtStep(TutorialManager.Step.OpenShop))
@@ -150,6 +149,7 @@ namespace TankMerger
 				}
 				AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiPopup);
 			}
+			EnablePopupClosingElements(popup);
 			gameObject.SetActive(true);
 			popup.gameObject.SetActive(true);
 		}

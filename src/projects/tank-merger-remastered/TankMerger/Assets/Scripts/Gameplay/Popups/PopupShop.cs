@@ -139,7 +139,7 @@ namespace TankMerger
 
         private void EnableBonusShopItems()
         {
-            var shopItemForHardCurrencyIndex = activeShopItems.Count + 1;
+            var shopItemForHardCurrencyIndex = EconomyManager.GetInstance().GetMaxShopTier(GameController.GetInstance().GetHighestItemDiscovered()) + 1;
             var shopItemForMoneyIndex = shopItemForHardCurrencyIndex + 1;
             EnableBonusShopItemForHardCurrency(shopItemForHardCurrencyIndex);
             EnableBonusShopItemForMoney(shopItemForMoneyIndex);
