@@ -66,6 +66,20 @@ namespace TankMerger.Tests
         }
 
         [Fact]
+        public void TappingAnywhereTurnedOffByTheConfigStaysOffAfterAFullScreenPopup()
+        {
+            string remoteConfig = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapAnywhereEnabled\": false}}");
+            System.Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
+            Game.Start();
+            string two = Game.Play("wait 1", "tap Box(Clone)", "wait 1", "tap Box(Clone)", "wait 1", "show");
+            System.Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+            Assert.DoesNotContain("TapAnywhere", two);
+
+            Assert.DoesNotContain("TapAnywhere", Game.Play("drag Tank(Clone) Tank(Clone)#2", "wait 1", "tap Continue", "wait 1", "show"));
+        }
+
+        [Fact]
         public void DraggingMovesToAFreeSlotSwapsOtherTiersAndSnapsBackFromABox()
         {
             StartAfterTutorial();

@@ -21,6 +21,12 @@ namespace TankMerger
             buttonSushi = Utils.FindObjectOfTypeAll<ButtonSushi>();
         }
 
+        private void OnDestroy()
+        {
+            PopupsManager.OnFullScreenPopupShown -= HideBackgroundElements;
+            PopupsManager.OnFullScreenPopupHidden -= ShowBackgroundElements;
+        }
+
         private void HideBackgroundElements()
         {
             gameObject.SetActive(false);
@@ -28,7 +34,7 @@ namespace TankMerger
 
         private void ShowBackgroundElements()
         {
-            gameObject.SetActive(true);
+            gameObject.SetActive(GameController.GetInstance().GetGameplayConfig().tapAnywhereEnabled);
         }
 
         public void OnPointerDown(PointerEventData pointerEventData)
