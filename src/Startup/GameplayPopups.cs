@@ -158,14 +158,14 @@ namespace TankMerger.Startup
             return hand;
         }
 
-        // A legacy Animation holding one clip of the given length, as GetComponent<Animation>()[clipName] expects.
+        // A legacy Animation holding one clip of the given length (a curve that long), as GetComponent<Animation>()[clipName] expects.
         private static void ClipAnimation(GameObject go, string clipName, float length)
         {
             Animation animation = go.AddComponent<Animation>();
             AnimationClip clip = new AnimationClip();
             clip.name = clipName;
             clip.legacy = true;
-            clip.length = length;
+            clip.SetCurve("", typeof(Transform), "localScale.x", AnimationCurve.Linear(0f, 1f, length, 1f));
             animation.AddClip(clip, clipName);
             animation.clip = clip;
             animation.playAutomatically = false;

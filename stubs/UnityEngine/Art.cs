@@ -1,6 +1,6 @@
 // Stand-in for Unity's art, animation and sound objects: Texture2D (blank, real pixels), Sprite, Material, Shader,
 // Renderer, Camera, CanvasGroup, Animator (+ AnimatorStateInfo, StateMachineBehaviour), Animation (+ AnimationClip,
-// AnimationState), ParticleSystem, AudioSource and AudioClip. They keep their state (playing, clip, speed,
+// AnimationCurve, AnimationState), ParticleSystem, AudioSource and AudioClip. They keep their state (playing, clip, speed,
 // parameters) and draw or sound nothing; playing animations and sounds end when their clip's length has passed
 // in engine time.
 using System;
@@ -181,9 +181,23 @@ namespace UnityEngine
     // ---------- legacy Animation ----------
     public enum WrapMode { Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
+    public sealed class AnimationCurve
+    {
+        internal readonly float lastKeyTime;
+        private AnimationCurve(float lastKeyTime) { this.lastKeyTime = lastKeyTime; }
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(Math.Max(timeStart, timeEnd));
+    }
+
     public sealed class AnimationClip : Object
     {
-        public float length;
+        [NonSerialized] private readonly Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
+        // A clip is as long as its latest key over all its curves.
+        public float length { get { float last = 0f; foreach (AnimationCurve c in curves.Values) last = Math.Max(last, c.lastKeyTime); return last; } }
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            string key = relativePath + "/" + type.FullName + "." + propertyName;
+            if (curve == null) curves.Remove(key); else curves[key] = curve;
+        }
         public bool legacy { get; set; }
         public WrapMode wrapMode { get; set; }
     }
