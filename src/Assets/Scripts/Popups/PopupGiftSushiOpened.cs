@@ -184,10 +184,9 @@ namespace TankMerger
 
         private void OnAdFinished(bool success)
         {
-            Reg.AddToPrefsValue(PREFS_KEY_ADS_COUNT);
-
             if (success)
             {
+                Reg.AddToPrefsValue(PREFS_KEY_ADS_COUNT);
                 TrackVideoFinished();
                 CommenceUpgrade();
             }
