@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -68,12 +70,12 @@ namespace TankMerger.Tests
         [Fact]
         public void TappingAnywhereTurnedOffByTheConfigStaysOffAfterAFullScreenPopup()
         {
-            string remoteConfig = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapAnywhereEnabled\": false}}");
-            System.Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
+            string remoteConfig = Path.GetTempFileName();
+            File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapAnywhereEnabled\": false}}");
+            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
             Game.Start();
             string two = Game.Play("wait 1", "tap Box(Clone)", "wait 1", "tap Box(Clone)", "wait 1", "show");
-            System.Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
             Assert.DoesNotContain("TapAnywhere", two);
 
             Assert.DoesNotContain("TapAnywhere", Game.Play("drag Tank(Clone) Tank(Clone)#2", "wait 1", "tap Continue", "wait 1", "show"));

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using HUF.Utils.Configs.API;
 using TankMerger.Purchases;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -166,7 +167,7 @@ namespace TankMerger.Tests
             Open(5);
             foreach (int tier in new[] { 2, 3 })
             {
-                HUF.Utils.Configs.API.HConfigs.GetConfig<MergeEconomyConfig>().itemTiers[tier].tierInShopUnlocked = 2;
+                HConfigs.GetConfig<MergeEconomyConfig>().itemTiers[tier].tierInShopUnlocked = 2;
             }
             string shop = Game.Play("tap CloseShop", "tap Shop", "show");
 
