@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using HUF.Utils.Configs.API;
 using TankMerger.Purchases;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -158,6 +159,35 @@ namespace TankMerger.Tests
 
             Assert.Contains("Purchase failed", Game.Play("tap BuyForMoney", "wait 1", "show"));
             Assert.DoesNotContain(5, Boxes(ItemBox.Type.BonusFromShop));
+        }
+
+        [Fact]
+        public void WithTheLowestShopTierRaisedTheBonusTanksAreTheTwoAfterTheBestOnSale()
+        {
+            Open(5);
+            foreach (int tier in new[] { 2, 3 })
+            {
+                HConfigs.GetConfig<MergeEconomyConfig>().itemTiers[tier].tierInShopUnlocked = 2;
+            }
+            string shop = Game.Play("tap CloseShop", "tap Shop", "show");
+
+            Assert.Equal(new[] { 2, 3, 4, 5 }, Game.Find<PopupShop>().GetActiveItems().Select(item => item.GetTier()));
+            Assert.Matches("\"Armored Car\"\n +Buy#\\d+\n", shop);
+        }
+
+        [Fact]
+        public void TheShopAskedForBeforeItsTutorialStepShowsTheNoticeWithNothingToTapOutside()
+        {
+            Game.Start();
+            Game.Play("wait 1");
+            // As the HUD's Shop button does.
+            PopupsManager.GetInstance().ShowPopup(PopupsManager.Type.Shop);
+            string screen = Game.Play("show");
+
+            Assert.Contains("Finish the tutorial first", screen);
+            Assert.DoesNotContain("OutsidePopup", screen);
+            Game.Play("tap OutsidePopup", "tap OK");
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]
