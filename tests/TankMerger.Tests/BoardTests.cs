@@ -14,11 +14,24 @@ namespace TankMerger.Tests
 
         private static string Drag(Component from, Component to) => Game.Play("drag " + PlayerLoop.HandleOf(from.gameObject) + " " + PlayerLoop.HandleOf(to.gameObject), "wait 1");
 
-        // A finished tutorial and an empty board of the first level, without income unless asked.
-        private static void StartAfterTutorial(bool income = false)
+        // A new game whose remote config fetch reads these values, if any.
+        private static void StartWithRemoteConfig(string remoteConfig)
         {
+            if (remoteConfig != null)
+            {
+                string file = Path.GetTempFileName();
+                File.WriteAllText(file, remoteConfig);
+                Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", file);
+            }
             Game.Start();
             Game.Play("wait 1");
+            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+        }
+
+        // A finished tutorial and an empty board of the first level, without income unless asked.
+        private static void StartAfterTutorial(bool income = false, string remoteConfig = null)
+        {
+            StartWithRemoteConfig(remoteConfig);
             TutorialManager.GetInstance().MarkTutorialsFinished();
             IncomeManager.GetInstance().enabled = income;
             Game.Play("wait 1");
@@ -53,11 +66,7 @@ namespace TankMerger.Tests
         [Fact]
         public void TheGeneratorDropsAFallingBoxAfterItsTapsOrOneTapAndTappingAnywhereCounts()
         {
-            string remoteConfig = Path.GetTempFileName();
-            File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapsToGenerateBox\": 20}}");
-            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
-            StartAfterTutorial();
-            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+            StartAfterTutorial(remoteConfig: "{\"SuperSushiMergeGameplayConfig\": {\"tapsToGenerateBox\": 20}}");
             for (int i = 0; i < 19; i++) Game.Play(i % 2 == 0 ? "tap Generate" : "tap TapAnywhere");
             Assert.Equal(0, SlotsManager.GetInstance().GetBoxesNum());
             Game.Play("tap Generate");
@@ -74,12 +83,8 @@ namespace TankMerger.Tests
         [Fact]
         public void TappingAnywhereTurnedOffByTheConfigStaysOffAfterAFullScreenPopup()
         {
-            string remoteConfig = Path.GetTempFileName();
-            File.WriteAllText(remoteConfig, "{\"SuperSushiMergeGameplayConfig\": {\"tapAnywhereEnabled\": false}}");
-            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", remoteConfig);
-            Game.Start();
-            string two = Game.Play("wait 1", "tap Box(Clone)", "wait 1", "tap Box(Clone)", "wait 1", "show");
-            Environment.SetEnvironmentVariable("TANKMERGER_REMOTE_CONFIG", null);
+            StartWithRemoteConfig("{\"SuperSushiMergeGameplayConfig\": {\"tapAnywhereEnabled\": false}}");
+            string two = Game.Play("tap Box(Clone)", "wait 1", "tap Box(Clone)", "wait 1", "show");
             Assert.DoesNotContain("TapAnywhere", two);
 
             Assert.DoesNotContain("TapAnywhere", Game.Play("drag Tank(Clone) Tank(Clone)#2", "wait 1", "tap Continue", "wait 1", "show"));
