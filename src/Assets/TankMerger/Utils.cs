@@ -220,7 +220,7 @@ namespace TankMerger
 
         public static bool CompareFloats(float first, float second, float epsilon = 0.001f)
         {
-            return ((float)Math.Abs(first - second)) < epsilon;
+            return Math.Abs(first - second) < epsilon;
         }
 
         public static bool CompareVectors(Vector2 first, Vector2 second, float epsilon = 0.001f)
