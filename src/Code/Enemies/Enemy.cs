@@ -55,7 +55,7 @@ namespace TankMerger.Enemies
             EnemiesManager.GetInstance().PlayExplosionParticles();
             Destroy(this.gameObject);
 
-            EnemiesManager.GetInstance().StartCoroutine(MarkKillNimationFinished());
+            EnemiesManager.GetInstance().StartCoroutine(MarkKillAnimationFinished());
         }
 
         public void MoveOut()
@@ -64,7 +64,7 @@ namespace TankMerger.Enemies
             Destroy(this.gameObject);
         }
 
-        private IEnumerator MarkKillNimationFinished()
+        private IEnumerator MarkKillAnimationFinished()
         {
             yield return new WaitForSeconds(EnemiesManager.GetInstance().killAnimationTime);
             killAnimationOngoing = false;
