@@ -195,8 +195,8 @@ namespace TankMerger.Enemies
             progression.StartNextFight();
 
             currentEnemyStats = progression.GetEnemyStats();
-            var enemyController = modelPicker.Pick(progression.GetCurrentWaveNumber());
-            this.enemyController = Instantiate(enemyController, enemiesParent);
+            var enemyPrefab = modelPicker.Pick(progression.GetCurrentWaveNumber());
+            this.enemyController = Instantiate(enemyPrefab, enemiesParent);
             isFightStarted = true;
             canSpawnNextEnemy = false;
 
