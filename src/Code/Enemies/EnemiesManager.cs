@@ -307,9 +307,9 @@ namespace TankMerger.Enemies
             return progression.GetSaveData();
         }
 
-        public void LoadSaveData(EnemiesSaveData dataEnemiesSaveData)
+        public void LoadSaveData(EnemiesSaveData saveData)
         {
-            progression.SetProgress(dataEnemiesSaveData);
+            progression.SetProgress(saveData);
         }
 
         public void PlayExplosionParticles()
