@@ -295,7 +295,7 @@ namespace TankMerger
             items = new List<ShopItem>();
             for (int i = 0; i < EconomyManager.GetInstance().GetMaxItemTier(); i++)
             {
-                GameObject itemObject = (GameObject)Instantiate(this.shopItemPrefab, Vector3.zero, Quaternion.identity, this.scrollboxContent);
+                GameObject itemObject = Instantiate(this.shopItemPrefab, Vector3.zero, Quaternion.identity, this.scrollboxContent);
                 ShopItem itemScript = itemObject.GetComponent<ShopItem>();
                 itemScript.Init(i, this);
                 items.Add(itemScript);
