@@ -76,7 +76,7 @@ namespace TankMerger
             backgroundsConfig = HConfigs.GetConfig<BackgroundsConfig>();
 
             Vector2 imageMovementVector = new Vector2(1F, 0F);
-            float angle = 33F *0.0174532924F;
+            float angle = Reg.GAME_BOARD_ANGLE * Mathf.Deg2Rad;
             movementVector.x = imageMovementVector.x * Mathf.Cos(angle) - imageMovementVector.y * Mathf.Sin(angle);
             movementVector.y = imageMovementVector.x * Mathf.Sin(angle) + imageMovementVector.y * Mathf.Cos(angle);
             
