@@ -140,7 +140,7 @@ namespace TankMerger
                 GameController.GetInstance().AddDelayedBoxes(saveData.delayedBoxes);
             }
 
-            if (saveData.missions != null && saveData.missions.Length == 3)
+            if (saveData.missions != null && saveData.missions.Length == MissionsManager.MAX_MISSIONS)
             {
                 for (int i = 0; i < saveData.missions.Length; i++)
                 {

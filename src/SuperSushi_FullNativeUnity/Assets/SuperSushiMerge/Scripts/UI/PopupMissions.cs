@@ -22,7 +22,7 @@ namespace TankMerger
             public Button watchAdButton;
             public Button watchAdInactiveButton;
         }
-        public MissionVisuals[] missionVisuals = new MissionVisuals[3];
+        public MissionVisuals[] missionVisuals = new MissionVisuals[MissionsManager.MAX_MISSIONS];
 
         public Image imageDifficulty;
 
