@@ -52,15 +52,12 @@ namespace TankMerger
                 return false;
             }
 
-            bool isActivationCount = DisplayRateGameOnPartyActivations.Contains(partyActivations);
-
-            return isActivationCount;
+            return DisplayRateGameOnPartyActivations.Contains(partyActivations);
         }
 
         private static int GetPartyActivationCount()
         {
-            int partyActivations = PlayerPrefs.GetInt(PREFS_KEY_PARTY_ACTIVATION_COUNT, 0);
-            return partyActivations;
+            return PlayerPrefs.GetInt(PREFS_KEY_PARTY_ACTIVATION_COUNT, 0);
         }
 
         public static void MarkGameRated()
