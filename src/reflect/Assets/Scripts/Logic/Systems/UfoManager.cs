@@ -291,9 +291,7 @@ namespace TankMerger {
             // Calculate a tier that is N tiers less than the highest item of the day
             int newItemIndex = GameController.GetInstance().GetHighestItemDiscovered();
             int max = EconomyManager.GetInstance().GetMaxShopTier( newItemIndex );
-            int result = Mathf.Max( 0, max - EconomyManager.GetInstance().GetUfoGoldenBoxesTiersLessThanHighest() );
-
-            return result;
+            return Mathf.Max( 0, max - EconomyManager.GetInstance().GetUfoGoldenBoxesTiersLessThanHighest() );
         }
 
         public void SpawnUfoNotMoving( OfferType forcedOfferType = OfferType.End ) {
