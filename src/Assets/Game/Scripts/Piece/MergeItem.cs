@@ -333,13 +333,13 @@ namespace TankMerger {
         }
 
         private void AnimateItemsMerging(MergeItem otherPiece) {
-            float container = this.defaultDistance * Utils.GetScreenSizeDelta().x * SlotsManager.GetInstance().GetScalePerSlot();
+            float distance = this.defaultDistance * Utils.GetScreenSizeDelta().x * SlotsManager.GetInstance().GetScalePerSlot();
 
             mergingFinalPosition = otherPiece.transform.position;
             currentlyMergedOtherPiece = otherPiece;
 
-            Vector3 positionOne = new Vector3(otherPiece.transform.position.x - 0.5f * container , otherPiece.transform.position.y , transform.position.z);
-            Vector3 positionTwo = new Vector3(otherPiece.transform.position.x + 0.5f * container , otherPiece.transform.position.y , otherPiece.transform.position.z);
+            Vector3 positionOne = new Vector3(otherPiece.transform.position.x - 0.5f * distance , otherPiece.transform.position.y , transform.position.z);
+            Vector3 positionTwo = new Vector3(otherPiece.transform.position.x + 0.5f * distance , otherPiece.transform.position.y , otherPiece.transform.position.z);
 
             EnableAnimations(this , false);
             EnableAnimations(otherPiece , false);
