@@ -460,8 +460,8 @@ namespace TankMerger {
 
         public bool CanBeUpgraded() {
             int highestItemDiscovered = GameController.GetInstance().GetHighestItemDiscovered();
-            int tanksSoldCount = EconomyManager.GetInstance().GetMaxShopTier(highestItemDiscovered);
-            return tanksSoldCount > GetTier();
+            int maxShopTier = EconomyManager.GetInstance().GetMaxShopTier(highestItemDiscovered);
+            return maxShopTier > GetTier();
         }
 
         public void Upgrade() {
