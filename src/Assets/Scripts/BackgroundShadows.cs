@@ -65,8 +65,8 @@ namespace TankMerger
 
         public void SpawnPlaneShadow()
         {
-            GameObject obj = planesShadowsPool.GetFreeObject();
-            if (obj == null)
+            GameObject planeShadow = planesShadowsPool.GetFreeObject();
+            if (planeShadow == null)
             {
                 return;
             }
@@ -84,8 +84,8 @@ namespace TankMerger
 
             usedPlaneShadowsPositions.Add(startPosition);
             
-            obj.transform.position = startPosition.position;
-            obj.transform.localScale = Vector3.one * (0.5f + Random.Range(0.0f, 0.5f));
+            planeShadow.transform.position = startPosition.position;
+            planeShadow.transform.localScale = Vector3.one * (0.5f + Random.Range(0.0f, 0.5f));
         }
     }
 }
