@@ -312,21 +312,21 @@ namespace TankMerger
 
         public int GetMaxItemTier()
         {
-            int num = 0;
+            int maxTier = 0;
 
             for (int i = 0; i < slots.Length; i++)
             {
                 if (slots[i].GetMergeItem() != null)
                 {
                     int tier = slots[i].GetMergeItem().GetTier();
-                    if (tier > num)
+                    if (tier > maxTier)
                     {
-                        num = tier;
+                        maxTier = tier;
                     }
                 }
             }
 
-            return num;
+            return maxTier;
         }
 
         public MergeItem GetHighestItem()
