@@ -662,12 +662,12 @@ namespace TankMerger
 
         static Vector3 GetRandomlyShiftedPosition(Transform initialTransform, int minShift, int maxShift)
         {
-            int randomTextureTop = UnityEngine.Random.Range(minShift, maxShift);
-            int randomTextureBottom = UnityEngine.Random.Range(minShift, maxShift);
+            int randomShiftX = UnityEngine.Random.Range(minShift, maxShift);
+            int randomShiftY = UnityEngine.Random.Range(minShift, maxShift);
 
             Vector3 shiftedPosition = initialTransform.position;
-            shiftedPosition.x += randomTextureTop;
-            shiftedPosition.y += randomTextureBottom;
+            shiftedPosition.x += randomShiftX;
+            shiftedPosition.y += randomShiftY;
 
             return shiftedPosition;
         }
@@ -760,8 +760,8 @@ namespace TankMerger
             GameObject objectMultiplier, 
             TextMeshProUGUI textMultiplier)
         {
-            HInt moneyPerSecText = GetMoneyPerSecond();
-            textCoinsPerSec.text = String.Format("{0}/sec", moneyPerSecText.Repr());
+            HInt moneyPerSec = GetMoneyPerSecond();
+            textCoinsPerSec.text = String.Format("{0}/sec", moneyPerSec.Repr());
 
             int multiplier = GetIncomeMultipliers();
             objectMultiplier.SetActive(multiplier > 1);
