@@ -369,9 +369,7 @@ namespace TankMerger
             HInt moneyHappyHours = MoneyFromHappyHours(unconsumedHappyHourSeconds, moneyPerSec);
             
             HInt totalMoney = moneyNotHappyHours + moneyHappyHours;
-            HInt offlinePercentage = totalMoney * 0.1f;
-
-            return offlinePercentage;
+            return totalMoney * 0.1f;
         }
 
         private void SpawnBoxes()
