@@ -147,10 +147,10 @@ namespace TankMerger
 
             for (int i = 0; i < layouts.Length; i++)
             {
-                bool active0 = ((int)layout == i);
-                if (layouts[i].activeSelf != active0)
+                bool layoutActive = ((int)layout == i);
+                if (layouts[i].activeSelf != layoutActive)
                 {
-                    layouts[i].SetActive(active0);
+                    layouts[i].SetActive(layoutActive);
                 }
             }
 
