@@ -623,25 +623,25 @@ namespace TankMerger
             if (current >= max)
                 return 1;
 
-            float percentString = 0;
+            float percentage = 0;
 
             if (current > max * 0.5)
-                percentString = 0.5f;
+                percentage = 0.5f;
 
             while (true)
             {
-                if (current > max * percentString)
+                if (current > max * percentage)
                 {
-                    percentString += step;
+                    percentage += step;
                 }
                 else
-                    return percentString;
+                    return percentage;
 
-                if (percentString >= 1)
+                if (percentage >= 1)
                     break;
             }
 
-            return percentString;
+            return percentage;
         }
 
         #endregion
