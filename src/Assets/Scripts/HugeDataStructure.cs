@@ -392,7 +392,7 @@ namespace TankMerger
 
             for (int i = 0; i < maxIndex - 1; i++)
             {
-                copy = copy / 1000;
+                copy = copy / DigitBound;
             }
 
             float f = copy.ToFloat();
@@ -523,7 +523,7 @@ namespace TankMerger
 
         private static double GetNext3DecimalPlaces(double value)
         {
-            return (value - (int)value) * 1000;
+            return (value - (int)value) * DigitBound;
         }
 
         private void SetCarry(int carry, int index)
