@@ -25,7 +25,7 @@ namespace TankMerger
 
         public void Refresh()
         {
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < (int)BaseManager.BuildingType.End; ++i)
             {
                 if (createdCategories.Count <= i)
                 {
