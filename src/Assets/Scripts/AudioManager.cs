@@ -468,8 +468,7 @@ namespace TankMerger
 
         public static int IsDeviceMuted()
         {
-            int devMuted = -1;
-            return devMuted;
+            return -1;
         }
 
         public static bool DeviceSupportsReadingVolume()
