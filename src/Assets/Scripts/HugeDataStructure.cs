@@ -392,7 +392,7 @@ namespace TankMerger
 
             for (int i = 0; i < maxIndex - 1; i++)
             {
-                copy = copy / 1000;
+                copy = copy / DigitBound;
             }
 
             float f = copy.ToFloat();
@@ -523,7 +523,7 @@ namespace TankMerger
 
         private static double GetNext3DecimalPlaces(double value)
         {
-            return (value - (int)value) * 1000;
+            return (value - (int)value) * DigitBound;
         }
 
         private void SetCarry(int carry, int index)
@@ -623,25 +623,25 @@ namespace TankMerger
             if (current >= max)
                 return 1;
 
-            float percentString = 0;
+            float percentage = 0;
 
             if (current > max * 0.5)
-                percentString = 0.5f;
+                percentage = 0.5f;
 
             while (true)
             {
-                if (current > max * percentString)
+                if (current > max * percentage)
                 {
-                    percentString += step;
+                    percentage += step;
                 }
                 else
-                    return percentString;
+                    return percentage;
 
-                if (percentString >= 1)
+                if (percentage >= 1)
                     break;
             }
 
-            return percentString;
+            return percentage;
         }
 
         #endregion

@@ -369,9 +369,7 @@ namespace TankMerger
             HInt moneyHappyHours = MoneyFromHappyHours(unconsumedHappyHourSeconds, moneyPerSec);
             
             HInt totalMoney = moneyNotHappyHours + moneyHappyHours;
-            HInt offlinePercentage = totalMoney * 0.1f;
-
-            return offlinePercentage;
+            return totalMoney * 0.1f;
         }
 
         private void SpawnBoxes()
@@ -662,12 +660,12 @@ namespace TankMerger
 
         static Vector3 GetRandomlyShiftedPosition(Transform initialTransform, int minShift, int maxShift)
         {
-            int randomTextureTop = UnityEngine.Random.Range(minShift, maxShift);
-            int randomTextureBottom = UnityEngine.Random.Range(minShift, maxShift);
+            int randomShiftX = UnityEngine.Random.Range(minShift, maxShift);
+            int randomShiftY = UnityEngine.Random.Range(minShift, maxShift);
 
             Vector3 shiftedPosition = initialTransform.position;
-            shiftedPosition.x += randomTextureTop;
-            shiftedPosition.y += randomTextureBottom;
+            shiftedPosition.x += randomShiftX;
+            shiftedPosition.y += randomShiftY;
 
             return shiftedPosition;
         }
@@ -760,8 +758,8 @@ namespace TankMerger
             GameObject objectMultiplier, 
             TextMeshProUGUI textMultiplier)
         {
-            HInt moneyPerSecText = GetMoneyPerSecond();
-            textCoinsPerSec.text = String.Format("{0}/sec", moneyPerSecText.Repr());
+            HInt moneyPerSec = GetMoneyPerSecond();
+            textCoinsPerSec.text = String.Format("{0}/sec", moneyPerSec.Repr());
 
             int multiplier = GetIncomeMultipliers();
             objectMultiplier.SetActive(multiplier > 1);
