@@ -158,10 +158,10 @@ namespace TankMerger
             bool enoughMoney = false;
             if (freeItemHigherTier != null)
             {
-                int num3 = EconomyManager.GetInstance().GetMaxShopTier(freeItemHigherTier.GetTier());
-                if (num3 >= 0)
+                int maxShopTier = EconomyManager.GetInstance().GetMaxShopTier(freeItemHigherTier.GetTier());
+                if (maxShopTier >= 0)
                 {
-                    HInt sushiPrice = EconomyManager.GetInstance().GetSushiPrice(num3);
+                    HInt sushiPrice = EconomyManager.GetInstance().GetSushiPrice(maxShopTier);
                     enoughMoney = GameController.GetInstance().GetMoney() >= sushiPrice;
                 }
             }
@@ -564,17 +564,17 @@ namespace TankMerger
                 case Step.MergeTier1sSecond:
                 {
                     List<MergeItem> mergeItems = SlotsManager.GetInstance().GetMergeItems();
-                    List<MergeItem> list2 = new List<MergeItem>();
+                    List<MergeItem> firstTierItems = new List<MergeItem>();
                     ShowMergeSushisTip();
                     for (int i = 0; i < mergeItems.Count; i++)
                     {
                         if (mergeItems[i].GetTier() == 0)
                         {
-                            list2.Add(mergeItems[i]);
+                            firstTierItems.Add(mergeItems[i]);
                         }
                     }
 
-                    this.tutorialHand.Show(list2[0].transform.position, list2[1].transform.position);
+                    this.tutorialHand.Show(firstTierItems[0].transform.position, firstTierItems[1].transform.position);
                     break;
                 }
                 case Step.MergeTier2s:
@@ -624,9 +624,9 @@ namespace TankMerger
                 }
                 case Step.UFOPopup:
                 {
-                    PopupUfoOffer p = (PopupsManager.GetInstance().GetPopup(PopupsManager.Type.PopupUfoOffer) as PopupUfoOffer);
-                    p.DisableButtonsExceptBuyForHc();
-                    p.ShowTutorialHand();
+                    PopupUfoOffer ufoOfferPopup = (PopupsManager.GetInstance().GetPopup(PopupsManager.Type.PopupUfoOffer) as PopupUfoOffer);
+                    ufoOfferPopup.DisableButtonsExceptBuyForHc();
+                    ufoOfferPopup.ShowTutorialHand();
                     break;
                 }
             }
@@ -664,8 +664,8 @@ namespace TankMerger
         private void ShowUfoNotMoving()
         {
             UfoManager.GetInstance().SpawnUfoNotMoving(UfoManager.OfferType.FireMode);
-            UfoController ufoPos = UfoManager.GetInstance().ufo;
-            StartCoroutine(this.tutorialHand.FollowAfterSeconds(ufoPos.transform));
+            UfoController ufo = UfoManager.GetInstance().ufo;
+            StartCoroutine(this.tutorialHand.FollowAfterSeconds(ufo.transform));
         }
 
         public void FinishMissionsTutorial()
@@ -744,9 +744,9 @@ namespace TankMerger
             if (this.currentStep == Step.UFOPopup)
             {
                 MarkUfoTutorialFinished();
-                PopupUfoOffer p = (PopupsManager.GetInstance().GetPopup(PopupsManager.Type.PopupUfoOffer) as PopupUfoOffer);
-                p.ReEnableButtonsExceptBuyForHc();
-                p.HideTutorialHand();
+                PopupUfoOffer ufoOfferPopup = (PopupsManager.GetInstance().GetPopup(PopupsManager.Type.PopupUfoOffer) as PopupUfoOffer);
+                ufoOfferPopup.ReEnableButtonsExceptBuyForHc();
+                ufoOfferPopup.HideTutorialHand();
             }
         }
 
