@@ -199,7 +199,7 @@ namespace TankMerger
         public static void LogTutorialStep(TutorialManager.Step step, HInt sushiPrice)
         {
             AnalyticsEvent analyticsEvent = null;
-            AnalyticsEvent analyticsEvent2 = null;
+            AnalyticsEvent firebaseAnalyticsEvent = null;
 
             TutorialManager.Step stepToLog = (int) step < 14 ? step - 1 : step;
 
@@ -208,73 +208,73 @@ namespace TankMerger
                 case TutorialManager.Step.TapBox1:
                     var eventName = "box_opened_1";
                     analyticsEvent = new AnalyticsEvent(eventName);
-                    analyticsEvent2 = new AnalyticsEvent(eventName);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.TapBox2:
                     var eventName1 = "box_opened_2";
                     analyticsEvent = new AnalyticsEvent(eventName1);
-                    analyticsEvent2 = new AnalyticsEvent(eventName1);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName1);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.MergeTier1sFirst:
                     var eventName2 = "item_merged_1";
                     analyticsEvent = new AnalyticsEvent(eventName2);
-                    analyticsEvent2 = new AnalyticsEvent(eventName2);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName2);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.Generate3rdBox:
                     var eventName3 = "box_3_generated";
                     analyticsEvent = new AnalyticsEvent(eventName3);
-                    analyticsEvent2 = new AnalyticsEvent(eventName3);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName3);
                     break;
                 case TutorialManager.Step.Generate4thBox:
                     var eventName4 = "box_4_generated";
                     analyticsEvent = new AnalyticsEvent(eventName4);
-                    analyticsEvent2 = new AnalyticsEvent(eventName4);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName4);
                     break;
                 case TutorialManager.Step.TapGeneratedBox1:
                     var eventName5 = "box_opened_3";
                     analyticsEvent = new AnalyticsEvent(eventName5);
-                    analyticsEvent2 = new AnalyticsEvent(eventName5);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName5);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.TapGeneratedBox2:
                     var eventName6 = "box_opened_4";
                     analyticsEvent = new AnalyticsEvent(eventName6);
-                    analyticsEvent2 = new AnalyticsEvent(eventName6);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName6);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.MergeTier1sSecond:
                     var eventName7 = "item_merged_2";
                     analyticsEvent = new AnalyticsEvent(eventName7);
-                    analyticsEvent2 = new AnalyticsEvent(eventName7);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName7);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 1);
                     break;
                 case TutorialManager.Step.MergeTier2s:
                     var eventName8 = "item_merged_3";
                     analyticsEvent = new AnalyticsEvent(eventName8);
-                    analyticsEvent2 = new AnalyticsEvent(eventName8);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 2);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName8);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 2);
                     break;
                 case TutorialManager.Step.DragSushiOnBelt:
                     var eventName9 = "item_in";
                     analyticsEvent = new AnalyticsEvent(eventName9);
-                    analyticsEvent2 = new AnalyticsEvent(eventName9);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 3);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName9);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 3);
                     break;
                 case TutorialManager.Step.OpenShop:
                     var eventName10 = "shop_clicked";
                     analyticsEvent = new AnalyticsEvent(eventName10);
-                    analyticsEvent2 = new AnalyticsEvent(eventName10);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName10);
                     break;
                 case TutorialManager.Step.BuySushiFromShop:
                     var eventName11 = "purchase_item";
                     analyticsEvent = new AnalyticsEvent(eventName11);
-                    analyticsEvent2 = new AnalyticsEvent(eventName11);
-                    AddParamByName(analyticsEvent, analyticsEvent2, ContentItem, 2);
-                    AddParamByName(analyticsEvent, analyticsEvent2, "coins_decrease_base", sushiPrice);
-                    AddParamByName(analyticsEvent, analyticsEvent2, "coins_decrease_exponent", sushiPrice);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName11);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, ContentItem, 2);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, "coins_decrease_base", sushiPrice);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, "coins_decrease_exponent", sushiPrice);
                     break;
                 case TutorialManager.Step.CloseShop:
                     break;
@@ -282,9 +282,9 @@ namespace TankMerger
                     break;
             }
 
-            if (analyticsEvent != null && analyticsEvent2 != null)
+            if (analyticsEvent != null && firebaseAnalyticsEvent != null)
             {
-                LogTutorialStep(analyticsEvent, analyticsEvent2);
+                LogTutorialStep(analyticsEvent, firebaseAnalyticsEvent);
             }
         }
 
@@ -475,7 +475,7 @@ namespace TankMerger
         {
             bool provideStatuses = true;
             AnalyticsEvent analyticsEvent = null;
-            AnalyticsEvent analyticsEvent2 = null;
+            AnalyticsEvent firebaseAnalyticsEvent = null;
             bool logFirebase = true;
 
             switch (eventType)
@@ -483,53 +483,53 @@ namespace TankMerger
                 case IncomeMultiplierEvent.MultiplierClicked:
                     string eventName = "multiplier_clicked";
                     analyticsEvent = new AnalyticsEvent(eventName);
-                    analyticsEvent2 = new AnalyticsEvent(eventName);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName);
                     provideStatuses = false;
                     break;
                 case IncomeMultiplierEvent.MultiplierWindowOpen:
                     string eventName1 = "multiplier_window_open";
                     analyticsEvent = new AnalyticsEvent(eventName1);
-                    analyticsEvent2 = new AnalyticsEvent(eventName1);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName1);
                     logFirebase = false;
                     break;
                 case IncomeMultiplierEvent.WatchVideoClicked:
                     string eventName2 = WatchVideoClicked;
                     analyticsEvent = new AnalyticsEvent(eventName2);
-                    analyticsEvent2 = new AnalyticsEvent(eventName2);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName2);
                     break;
                 case IncomeMultiplierEvent.VideoStarted:
                     string eventName3 = "video_started";
                     analyticsEvent = new AnalyticsEvent(eventName3);
-                    analyticsEvent2 = new AnalyticsEvent(eventName3);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName3);
                     logFirebase = false;
                     break;
                 case IncomeMultiplierEvent.VideoFinished:
                     string eventName4 = VideoFinished;
                     analyticsEvent = new AnalyticsEvent(eventName4);
-                    analyticsEvent2 = new AnalyticsEvent(eventName4);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName4);
                     break;
                 case IncomeMultiplierEvent.VideoEnabled:
                     string eventName5 = "video_enabled";
                     analyticsEvent = new AnalyticsEvent(eventName5);
-                    analyticsEvent2 = new AnalyticsEvent(eventName5);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName5);
                     logFirebase = false;
                     break;
                 case IncomeMultiplierEvent.TradeHardClicked:
                     string eventName6 = TradeHardClicked;
                     analyticsEvent = new AnalyticsEvent(eventName6);
-                    analyticsEvent2 = new AnalyticsEvent(eventName6);
-                    AddParamByName(analyticsEvent, analyticsEvent2, HardCurrencyDecrease, hcCost);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName6);
+                    AddParamByName(analyticsEvent, firebaseAnalyticsEvent, HardCurrencyDecrease, hcCost);
                     break;
                 case IncomeMultiplierEvent.BuyHardClicked:
                     string eventName7 = BuyHardClicked;
                     analyticsEvent = new AnalyticsEvent(eventName7);
-                    analyticsEvent2 = new AnalyticsEvent(eventName7);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName7);
                     logFirebase = false;
                     break;
                 case IncomeMultiplierEvent.MultiplierWindowClose:
                     string eventName8 = "multiplier_window_close";
                     analyticsEvent = new AnalyticsEvent(eventName8);
-                    analyticsEvent2 = new AnalyticsEvent(eventName8);
+                    firebaseAnalyticsEvent = new AnalyticsEvent(eventName8);
                     logFirebase = false;
                     break;
             }
@@ -574,22 +574,22 @@ namespace TankMerger
                 AxGroup
             };
             AddParametersByName(analyticsEvent, paramNames);
-            AddParametersByName(analyticsEvent2, GetFilteredFirebaseParameterNames(paramNames));
-            AddParamByName(analyticsEvent, analyticsEvent2, "random_bonus_type", GetOfferIdx());
+            AddParametersByName(firebaseAnalyticsEvent, GetFilteredFirebaseParameterNames(paramNames));
+            AddParamByName(analyticsEvent, firebaseAnalyticsEvent, "random_bonus_type", GetOfferIdx());
             analyticsEvent.ST1(Bonus);
-            analyticsEvent2.ST1(Bonus);
+            firebaseAnalyticsEvent.ST1(Bonus);
             analyticsEvent.ST2(Randombonus);
-            analyticsEvent2.ST2(Randombonus);
+            firebaseAnalyticsEvent.ST2(Randombonus);
             if (provideStatuses)
             {
                 analyticsEvent.ST3(GetNetworkStatus().ToString());
-                analyticsEvent2.ST3(GetNetworkStatus().ToString());
+                firebaseAnalyticsEvent.ST3(GetNetworkStatus().ToString());
             }
 
             HAnalytics.LogEvent(analyticsEvent, "hbi");
             if (logFirebase)
             {
-                HAnalytics.LogEvent(analyticsEvent2, "firebase");
+                HAnalytics.LogEvent(firebaseAnalyticsEvent, "firebase");
             }
         }
 
@@ -2521,11 +2521,11 @@ namespace TankMerger
 
         private static void AddCommonBattleParams(AnalyticsEvent fightEvent)
         {
-            HInt executeValue = BossManager.GetInstance().GetCurrentBossReward();
+            HInt bossReward = BossManager.GetInstance().GetCurrentBossReward();
             fightEvent.Parameter(Value, BossManager.GetInstance().GetActiveBossIdx());
             fightEvent.Parameter("battle_time_left", BossManager.GetInstance().GetBossfightTimeLeft());
-            fightEvent.Parameter(CoinsIncreaseBase, executeValue.GetBaseValue());
-            fightEvent.Parameter(CoinsIncreaseExponent, executeValue.GetExponent());
+            fightEvent.Parameter(CoinsIncreaseBase, bossReward.GetBaseValue());
+            fightEvent.Parameter(CoinsIncreaseExponent, bossReward.GetExponent());
         }
 
         public enum GiftboxEvent
