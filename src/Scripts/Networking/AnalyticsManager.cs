@@ -2089,12 +2089,10 @@ namespace TankMerger
                     eventData.Parameter(paramName, ((HInt) paramValue).GetExponent());
                     break;
                 case "coins_per_sec_base":
-                    HInt perSecond = GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true);
-                    eventData.Parameter(paramName, perSecond.GetBaseValue());
+                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true).GetBaseValue());
                     break;
                 case "coins_per_sec_exponent":
-                    HInt perSecond2 = GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true);
-                    eventData.Parameter(paramName, perSecond2.GetExponent());
+                    eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true).GetExponent());
                     break;
                 case "max_coins_per_sec_base":
                     eventData.Parameter(paramName, GameController.GetInstance().GetMoneyPerSecond(includeMultipliers: true).GetBaseValue());
