@@ -201,7 +201,7 @@ namespace TankMerger
             AnalyticsEvent analyticsEvent = null;
             AnalyticsEvent firebaseAnalyticsEvent = null;
 
-            TutorialManager.Step stepToLog = (int) step < 14 ? step - 1 : step;
+            TutorialManager.Step stepToLog = step < TutorialManager.Step.Finished ? step - 1 : step;
 
             switch (stepToLog)
             {
@@ -1741,7 +1741,7 @@ namespace TankMerger
 
         private static InAppPlace GetShopParentageForAnalytics()
         {
-            for (int i = 0; i < 30; i++)
+            for (int i = 0; i < (int) PopupsManager.Type.None; i++)
             {
                 if (PopupsManager.GetInstance().IsPopupVisible((PopupsManager.Type) i))
                 {
