@@ -120,10 +120,10 @@ namespace TankMerger
 
 		public void ShowPopup(GameObject popup)
 		{
-			Popup tp = popup.GetComponent<Popup>();
-			if (tp != null)
+			Popup popupComponent = popup.GetComponent<Popup>();
+			if (popupComponent != null)
 			{
-				ShowPopup(tp);
+				ShowPopup(popupComponent);
 			}
 		}
 
@@ -300,8 +300,7 @@ namespace TankMerger
 			popupNewSushiDiscovered.Setup(sushiTier);
 			ShowPopup(popupNewSushiDiscovered);
 			AudioManager.GetInstance().PlaySound(AudioManager.Sfx.SushiNewUnlock);
-			UnityEngine.Events.UnityAction onFullScreenPopupShown = OnFullScreenPopupShown;
-			onFullScreenPopupShown();
+			OnFullScreenPopupShown();
 		}
 
 		public void ShowGiftBoxOpenedPopup(MergeItem mergeItem, ItemBox.Type boxType)
