@@ -407,7 +407,7 @@ namespace TankMerger
 
 		public void SetCurrentMissions(Mission[] missions)
 		{
-			if (missions == null || missions.Length != 3)
+			if (missions == null || missions.Length != MAX_MISSIONS)
 			{
 				Debug.LogError("Uh oh. Wrong data provided. We'll just create a random set of missions instead, k?");
 				this.GenerateNewMissions();
