@@ -556,8 +556,8 @@ namespace TankMerger
 							//       so the calculated amountNeeded value should not be changed during the missions progress 
 							int distanceToPlayerMaxTier = GameController.GetInstance().GetHighestItemDiscovered() - newMission.sushiTier;
 							int minToMerge = 1 + distanceToPlayerMaxTier; // players current highest tier is always included (or its above)
-							ulong f = (ulong) Mathf.Pow(2, minToMerge);
-							newMission.amountNeeded = new HInt(f);
+							ulong amountNeeded = (ulong) Mathf.Pow(2, minToMerge);
+							newMission.amountNeeded = new HInt(amountNeeded);
 							
 							// make sure an event is prepared for a newly created sushi:
 							int minShopTier = EconomyManager.GetInstance().GetMinShopTier();
