@@ -134,27 +134,27 @@ namespace TankMerger
 
 					GameController.GetInstance().ShakeGameWorld(80, 0.5f, true);
 					
-					var availableTankIndices = new List<MergeItem>();
+					var availableTanks = new List<MergeItem>();
 					foreach (var unit in SlotsManager.GetInstance().GetMergeItems())
 					{
 						if (!unit.IsFrozen())
 						{
-							availableTankIndices.Add(unit);
+							availableTanks.Add(unit);
 						}
 					}
 
-					var freezeThisMultipleTimes = new List<MergeItem>();
+					var frozenTanks = new List<MergeItem>();
 					var howMany = config.tanksAffectedByFreezeShot.GetRandomInt(true);
-					howMany = Mathf.Min(howMany, availableTankIndices.Count);
+					howMany = Mathf.Min(howMany, availableTanks.Count);
 					for (int i = 0; i < howMany; i++)
 					{
-						MergeItem x = null;
+						MergeItem tank = null;
 						do
 						{
-							x = availableTankIndices.GetRandomElement();
-						} while (freezeThisMultipleTimes.IndexOf(x) != -1);
-						freezeThisMultipleTimes.Add(x);
-						x.SetFrozen(currentBoss.freezeDuration);
+							tank = availableTanks.GetRandomElement();
+						} while (frozenTanks.IndexOf(tank) != -1);
+						frozenTanks.Add(tank);
+						tank.SetFrozen(currentBoss.freezeDuration);
 					}
 
 					freezingTimer = currentBoss.freezingInterval.GetRandom();
