@@ -75,9 +75,9 @@ namespace TankMerger
             }
             else
             {
-                bool leaveBossVisibility = BossManager.GetInstance().CanBossFightBeActivated();
-                buttonStartBossFight.SetActive(leaveBossVisibility);
-                imageBossReached.SetActive(leaveBossVisibility);
+                bool canStartBossFight = BossManager.GetInstance().CanBossFightBeActivated();
+                buttonStartBossFight.SetActive(canStartBossFight);
+                imageBossReached.SetActive(canStartBossFight);
             }
         }
 
