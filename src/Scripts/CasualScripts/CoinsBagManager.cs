@@ -48,9 +48,9 @@ namespace TankMerger
 
         public void SpawnCoinsBag(Slot slot)
         {
-            var instance = Instantiate(coinsBagPrefab, Vector3.zero, Quaternion.identity, slot.transform);
-            slot.SetItem(instance);
-            TweenManager.GetInstance().AddTween(instance.transform, Tween.Type.Scale, Vector3.zero, Vector3.one, 0.75f, Tween.InterpolationType.Elastic);
+            var coinsBag = Instantiate(coinsBagPrefab, Vector3.zero, Quaternion.identity, slot.transform);
+            slot.SetItem(coinsBag);
+            TweenManager.GetInstance().AddTween(coinsBag.transform, Tween.Type.Scale, Vector3.zero, Vector3.one, 0.75f, Tween.InterpolationType.Elastic);
         }
 
         public static bool IsSpawnPossible()
