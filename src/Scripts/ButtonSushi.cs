@@ -148,8 +148,8 @@ namespace TankMerger
 
 
             UpdateProgressImages();
-            float a = clickProgress * clicksRequired;
-            imageClickCounter.fillAmount = a - Mathf.Floor(a);
+            float clicks = clickProgress * clicksRequired;
+            imageClickCounter.fillAmount = clicks - Mathf.Floor(clicks);
 
             int clickCount = (int)(clicksRequired * clickProgress);
             if (slotsGridFull)
@@ -199,8 +199,8 @@ namespace TankMerger
 
             clickProgress += isGeneratingBoxesWithAFlick ? 1 : (1f / clicksRequired);
 
-            float temp = clickProgress * clicksRequired;
-            clickProgress -= (temp - Mathf.Floor(temp)) / clicksRequired;
+            float clicks = clickProgress * clicksRequired;
+            clickProgress -= (clicks - Mathf.Floor(clicks)) / clicksRequired;
 
             if (tapDelayTimer <= 0)
             {
