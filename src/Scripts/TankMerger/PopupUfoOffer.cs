@@ -67,7 +67,7 @@ namespace TankMerger
 		public void Setup(UfoManager.OfferType offerType)
 		{
 			currentOffer = offerType;
-            var count = Mathf.Min(offerPanels.Count,4);
+            var count = Mathf.Min(offerPanels.Count,(int)UfoManager.OfferType.End);
             for (int i = 0; i < count; i++)
 			{
 				offerPanels[i].SetActive(i == (int)currentOffer);
