@@ -33,11 +33,9 @@ namespace TankMerger
 
         private static void AwardPlayerForCode(RedeemableCode reward)
         {
-            HInt totalGoldReduced = new HInt(reward.softCurrency);
-            GameController.GetInstance().AddMoney(totalGoldReduced);
+            GameController.GetInstance().AddMoney(new HInt(reward.softCurrency));
 
-            int totalGemsReduced = reward.hardCurrency;
-            GameController.GetInstance().AddMoneyHard(totalGemsReduced);
+            GameController.GetInstance().AddMoneyHard(reward.hardCurrency);
 
             AwardTanks(reward.tanks);
 
