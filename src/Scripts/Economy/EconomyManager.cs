@@ -35,7 +35,7 @@ namespace TankMerger
             itemTiers = config.itemTiers;
             experienceLevels = config.experienceLevels;
 
-            sushiBuyCount = new int[100];
+            sushiBuyCount = new int[Reg.MAX_SUSHI_TIERS];
             for (int i = 0; i < sushiBuyCount.Length; i++)
             {
                 sushiBuyCount[i] = 0;
