@@ -464,7 +464,7 @@ namespace TankMerger
                 }
               
                 BackgroundShadows.GetInstance().SpawnPlaneShadow();
-                sushiBox.AnimateFalling(0.3f);
+                sushiBox.AnimateFalling(Reg.BOX_SPAWN_DELAY);
             }
             
             return sushiBox;
