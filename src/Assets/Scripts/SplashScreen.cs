@@ -18,16 +18,16 @@ namespace TankMerger
 
         private void Start()
         {
-            var firstRunTime = PlayerPrefs.GetInt("ssm_first_run_time", -1);
+            var firstRunTime = PlayerPrefs.GetInt(Reg.PREFS_KEY_FIRST_RUN_TIME, -1);
 
             if (firstRunTime == -1)
             {
                 firstRunTime = Utils.GetEpochTime();
-                PlayerPrefs.SetInt("ssm_first_run_time", firstRunTime);
+                PlayerPrefs.SetInt(Reg.PREFS_KEY_FIRST_RUN_TIME, firstRunTime);
             }
 
-            var sessionNumber = PlayerPrefs.GetInt("ssm_sessions_count", 0);
-            PlayerPrefs.SetInt("ssm_sessions_count", sessionNumber + 1);
+            var sessionNumber = PlayerPrefs.GetInt(Reg.PREFS_KEY_SESSIONS_COUNT, 0);
+            PlayerPrefs.SetInt(Reg.PREFS_KEY_SESSIONS_COUNT, sessionNumber + 1);
 
             if (Consents.GetGdprConsent())
             {

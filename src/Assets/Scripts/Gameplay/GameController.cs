@@ -820,7 +820,7 @@ namespace TankMerger
 
         public int GetNewShopItemTier()
         {
-            return PlayerPrefs.GetInt("ssm_new_shop_item_index", -1);
+            return PlayerPrefs.GetInt(Reg.PREFS_KEY_NEW_SHOP_ITEM_UNLOCKED, -1);
         }
 
         public bool AreMysteryBoxesUnlocked()
