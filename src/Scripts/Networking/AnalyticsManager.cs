@@ -1458,7 +1458,7 @@ namespace TankMerger
             string st1 = "";
             string st2 = "";
             string subtask = $"subtask_{subtaskId + 1}";
-            int mission = PlayerPrefs.GetInt("missions_manager_mission_attempt", -1);
+            int mission = PlayerPrefs.GetInt(MissionsManager.PREFS_KEY_MISSION_ATTEMPT, -1);
             bool logFirebase = true;
 
             switch (eventType)
@@ -2056,7 +2056,7 @@ namespace TankMerger
             switch (paramName)
             {
                 case "sessions":
-                    eventData.Parameter(paramName, PlayerPrefs.GetInt("ssm_sessions_count", 0));
+                    eventData.Parameter(paramName, PlayerPrefs.GetInt(Reg.PREFS_KEY_SESSIONS_COUNT, 0));
                     break;
                 case "taps":
                     eventData.Parameter(paramName, ButtonSushi.GetTapsCount());
