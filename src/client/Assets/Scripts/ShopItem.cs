@@ -296,7 +296,7 @@ namespace TankMerger
 
         public void OnClickWatchAd()
         {
-            Reg.AddToPrefsValue("shop_free_sushi_ads_count");
+            Reg.AddToPrefsValue(PopupShop.PREFS_KEY_FREE_SUSHI_ADS_COUNT);
             
             AnalyticsManager.LogShopEvent(AnalyticsManager.ShopEvent.FreeitemClicked,
                                           AnalyticsManager.ShopEventPlace.Freeitem,

@@ -127,7 +127,7 @@ namespace TankMerger.UI {
         }
 
         public void SetNewItemInShopAvailable( int itemTier) {
-            PlayerPrefs.SetInt( "ssm_new_shop_item_index", itemTier );
+            PlayerPrefs.SetInt( Reg.PREFS_KEY_NEW_SHOP_ITEM_UNLOCKED, itemTier );
 
             if (buttonShopNewLabel != null) {
                 buttonShopNewLabel.SetActive( itemTier >= 0 );
