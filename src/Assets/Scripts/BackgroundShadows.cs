@@ -32,7 +32,7 @@ namespace TankMerger
         void Start()
         {
             var inputVector = new Vector2(-1f, 0.0f);
-            var angleInRadians = 33.0f * Mathf.Deg2Rad;
+            var angleInRadians = Reg.GAME_BOARD_ANGLE * Mathf.Deg2Rad;
 
             movementVector.x = inputVector.x * Mathf.Cos (angleInRadians) - (inputVector.y * Mathf.Sin (angleInRadians));
             movementVector.y = inputVector.x * Mathf.Sin (angleInRadians) + (inputVector.y * Mathf.Cos (angleInRadians));
