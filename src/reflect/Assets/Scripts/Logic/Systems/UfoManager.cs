@@ -289,8 +289,8 @@ namespace TankMerger {
         private int GetGoldBoxesTier() {
 
             // Calculate a tier that is N tiers less than the highest item of the day
-            int newItemIndex = GameController.GetInstance().GetHighestItemDiscovered();
-            int max = EconomyManager.GetInstance().GetMaxShopTier( newItemIndex );
+            int highestItemDiscovered = GameController.GetInstance().GetHighestItemDiscovered();
+            int max = EconomyManager.GetInstance().GetMaxShopTier( highestItemDiscovered );
             return Mathf.Max( 0, max - EconomyManager.GetInstance().GetUfoGoldenBoxesTiersLessThanHighest() );
         }
 
